@@ -1,0 +1,66 @@
+using System;
+using UnityEngine;
+using System.Collections.Generic;
+
+public class ParticleTrail : MonoBehaviour
+{
+	private LevelLoader levelLoader;
+
+	private bool playerEnteredStink;
+
+	public List<TrailDuration> trails = new List<TrailDuration>();
+
+	// Use this for initialization
+	private void Start ()
+	{
+		// Looked up once; Update assumes a LevelLoader exists.
+		this.levelLoader = (FindObjectOfType (typeof(LevelLoader)) as LevelLoader);
+	}
+	
+	// Update is called once per frame
+	private void Update ()
+	{
+		if (this.trails.Count > 0) {
+			var oneTrail = true;
+			for (var i = 0; i < this.trails.Count; i++) {
+				var thing = this.trails [i];
+				if (thing.duration > 0f) {
+					thing.duration -= Time.deltaTime;
+				}
+
+				if (thing.duration <= 0f) {
+					this.trails.RemoveAt (i);
+					// Step back so the element that shifted into slot i after removal is not
+					// skipped.
+					i--;
+				} else {
+					var player = this.levelLoader.player.GetComponent<Player> ();
+					if (thing.x == player.x && thing.y == player.y) {
+						if (thing.type == "Stink" && !player.powerResist) {
+							oneTrail = false;
+							player.UpdateHealth (-0.1f, false, false, false);
+
+							if (!this.playerEnteredStink) {
+								this.playerEnteredStink = true;
+								var options = new[] {"it_smells", "that_stinks", "cough_1", "uh_oh"};
+								SoundManager.PlaySound (options [UnityEngine.Random.Range (0, options.Length)], true, true, 0f);
+							}
+						} else if (thing.type == "Slime") {
+							player.moveSpeedCurr = player.moveSpeedSlime;
+						}
+					}
+
+					// TrailDuration is copied out and written back, so the decremented duration
+					// only persists through this assignment.
+					this.trails [i] = thing;
+				}
+			}
+
+			// Reset only when no stink damaged the player this frame, so the sound plays again on
+			// the next entry.
+			if (oneTrail) {
+				this.playerEnteredStink = false;
+			}
+		}
+	}
+}
