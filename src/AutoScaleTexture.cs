@@ -6,6 +6,7 @@ public class AutoScaleTexture : MonoBehaviour {
 	public float originalWidth;
 	public float originalHeight;
 	public bool ScaleOnStart=true;
+	public Vector2 baseScale = Vector2.one;
 
 	void Start () {
 		if(ScaleOnStart)

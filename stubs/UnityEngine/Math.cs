@@ -9,6 +9,7 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero { get { return new Vector2(0, 0); } }
+        public static Vector2 one { get { return new Vector2(1, 1); } }
         public static Vector2 up { get { return new Vector2(0, 1); } }
         public static Vector2 down { get { return new Vector2(0, -1); } }
         public static Vector2 left { get { return new Vector2(-1, 0); } }
@@ -240,6 +241,10 @@ namespace UnityEngine
         public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
         public static float Sin(float f) { return (float)Math.Sin(f); }
-        internal static float Clamp01(float f) { return f < 0 ? 0 : (f > 1 ? 1 : f); }
+        public static float Tan(float f) { return (float)Math.Tan(f); }
+        public const float Deg2Rad = (float)(Math.PI / 180.0);
+        public static float Min(float a, float b) { return a < b ? a : b; }
+        public static float Max(float a, float b) { return a > b ? a : b; }
+        public static float Clamp01(float f) { return f < 0 ? 0 : (f > 1 ? 1 : f); }
     }
 }

@@ -113,8 +113,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; internal set; } = 768;
-        public static int height { get; internal set; } = 1024;
+        public static int width { get; internal set; } = 1536;
+        public static int height { get; internal set; } = 2048;
     }
 
     public enum RuntimePlatform

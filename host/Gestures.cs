@@ -1,0 +1,43 @@
+using System;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>Turns the typed swipe and tap commands into touches over the coming frames.</summary>
+    public static class Gestures
+    {
+        /// <summary>How far a swipe drags, in screen pixels: well past the game's swipe threshold.</summary>
+        public const float SwipeLength = 150f;
+
+        static Vector2 Center { get { return new Vector2(Screen.width / 2f, Screen.height / 2f); } }
+
+        public static void Swipe(string direction)
+        {
+            Vector2 d;
+            switch (direction.ToLowerInvariant())
+            {
+                case "up": d = new Vector2(0, 1); break;
+                case "down": d = new Vector2(0, -1); break;
+                case "left": d = new Vector2(-1, 0); break;
+                case "right": d = new Vector2(1, 0); break;
+                default: Console.WriteLine("swipe up|down|left|right"); return;
+            }
+            Vector2 start = Center, end = new Vector2(start.x + d.x * SwipeLength, start.y + d.y * SwipeLength);
+            Touch(start, new Vector2(0, 0), TouchPhase.Began);
+            Touch(end, end - start, TouchPhase.Moved);
+            Touch(end, new Vector2(0, 0), TouchPhase.Ended);
+        }
+
+        public static void Tap()
+        {
+            Touch(Center, new Vector2(0, 0), TouchPhase.Began);
+            Touch(Center, new Vector2(0, 0), TouchPhase.Ended);
+        }
+
+        static void Touch(Vector2 position, Vector2 delta, TouchPhase phase)
+        {
+            UnityEngine.Input.QueueTouches(new[] { new UnityEngine.Touch { position = position, deltaPosition = delta, phase = phase } });
+            UnityEngine.Input.QueueMouse(position);
+        }
+    }
+}

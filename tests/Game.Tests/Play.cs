@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Host;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Runs the game as the host does: a fresh start in its own data folder, typed commands, and
+    /// the log lines it printed.
+    /// </summary>
+    internal static class Play
+    {
+        internal static readonly List<string> Log = new List<string>();
+        static bool hooked;
+
+        /// <summary>Starts the game as a new process would, with the statics of a fresh run.</summary>
+        internal static void Start(string scene = null, string data = null, bool debugStart = false, bool cheats = false)
+        {
+            if (!hooked) { Engine.LogWritten += Log.Add; hooked = true; }
+            Log.Clear();
+            SaveManager.reachedTitleScreen = false;
+            SaveManager.DebugBuild = true;
+            SaveManager.OnlineEnabled = true;
+            SaveManager.UnlockAll = false;
+            SaveManager.AllowCheats = false;
+            SaveManager.WorldsStart = 1;
+            SaveManager.StarsNeeded = new[] { 0, 0, 36, 108, 184 };
+            MainController.loadedScene = string.Empty;
+            MainController.DidSeeContinue = false;
+            SoundManager.musicMuted = false;
+            SoundManager.sfxMuted = false;
+            Scenes.DebugStart = debugStart;
+            Scenes.AllowCheating = cheats;
+            GameHost.Start(scene, data ?? NewDataFolder(), 1);
+        }
+
+        internal static string NewDataFolder()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        internal static void Run(float seconds) { GameHost.Run(seconds); }
+        internal static void Do(params string[] commands) { foreach (string c in commands) GameHost.Execute(c); }
+
+        /// <summary>Boots a new game to the title screen, with its input enabled.</summary>
+        internal static void ToTitle(string data = null)
+        {
+            Start(null, data);
+            Run(12);
+            Assert.True(SaveManager.reachedTitleScreen, "the title screen was not reached");
+        }
+
+        internal static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+        internal static GameObject Named(string name) { return GameObject.Find(name); }
+        internal static bool Logged(string text) { return Log.Exists(l => l.Contains(text)); }
+    }
+}
