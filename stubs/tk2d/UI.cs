@@ -24,7 +24,11 @@ public class tk2dUIItem : MonoBehaviour
     /// </summary>
     public bool Clickable
     {
-        get { return !m_destroyed && enabled && gameObject.activeInHierarchy && tk2dUIManager.InputAllowed; }
+        get
+        {
+            Collider hit = GetComponent<Collider>();
+            return !m_destroyed && enabled && gameObject.activeInHierarchy && (hit == null || hit.enabled) && tk2dUIManager.InputAllowed;
+        }
     }
 }
 
