@@ -16,6 +16,16 @@ namespace Host
             Engine.SceneBuilders["Splash"] = Splash;
             Engine.SceneBuilders["Loading"] = Loading;
             Engine.SceneBuilders["Title"] = Title;
+            Engine.SceneBuilders["Credits"] = Credits;
+            Engine.SceneBuilders["Crud"] = Crud;
+            Engine.SceneBuilders["Intro"] = Intro;
+            Engine.SceneBuilders["Outro"] = Outro;
+            Engine.SceneBuilders["Cheats"] = Cheats;
+            Engine.SceneBuilders["Worlds"] = Worlds;
+            Engine.SceneBuilders["Levels"] = Levels;
+            Engine.SceneBuilders["Game"] = Game;
+            Engine.SceneBuilders["Editor"] = Editor;
+            Engine.SceneBuilders["DecoEditor"] = DecoEditor;
         }
     }
 }

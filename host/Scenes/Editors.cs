@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        static void Editor()
+        {
+        }
+
+        static void DecoEditor()
+        {
+        }
+    }
+}
