@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Host
 {
-    /// <summary>Turns the typed swipe and tap commands into touches over the coming frames.</summary>
+    /// <summary>Turns the typed swipe and tap commands into touches and mouse drags over the coming frames.</summary>
     public static class Gestures
     {
         /// <summary>How far a swipe drags, in screen pixels: well past the game's swipe threshold.</summary>
@@ -23,21 +23,30 @@ namespace Host
                 default: Console.WriteLine("swipe up|down|left|right"); return;
             }
             Vector2 start = Center, end = new Vector2(start.x + d.x * SwipeLength, start.y + d.y * SwipeLength);
+            Vector2 mid = new Vector2((start.x + end.x) / 2f, (start.y + end.y) / 2f);
             Touch(start, new Vector2(0, 0), TouchPhase.Began);
             Touch(end, end - start, TouchPhase.Moved);
             Touch(end, new Vector2(0, 0), TouchPhase.Ended);
+            Mouse(start, mid, end, end);
         }
 
         public static void Tap()
         {
             Touch(Center, new Vector2(0, 0), TouchPhase.Began);
             Touch(Center, new Vector2(0, 0), TouchPhase.Ended);
+            Mouse(Center, Center);
+        }
+
+        /// <summary>The mouse follows the points, one a frame, with its button held until the last.</summary>
+        static void Mouse(params Vector2[] points)
+        {
+            for (int i = 0; i < points.Length; i++)
+                UnityEngine.Input.QueueMouse(points[i], i < points.Length - 1);
         }
 
         static void Touch(Vector2 position, Vector2 delta, TouchPhase phase)
         {
             UnityEngine.Input.QueueTouches(new[] { new UnityEngine.Touch { position = position, deltaPosition = delta, phase = phase } });
-            UnityEngine.Input.QueueMouse(position);
         }
     }
 }

@@ -50,7 +50,9 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static readonly List<KeyCode> queued = new List<KeyCode>();
         static readonly Queue<Touch[]> touchFrames = new Queue<Touch[]>();
-        static readonly Queue<Vector3?> mouseFrames = new Queue<Vector3?>();
+        static readonly Queue<(Vector3? position, bool held)> mouseFrames = new Queue<(Vector3?, bool)>();
+        /// <summary>The mouse button: held this frame, pressed this frame, released this frame.</summary>
+        internal static bool mouseHeld, mouseDown, mouseUp;
         static float wheelQueued, wheel;
         static Touch[] current = new Touch[0];
 
@@ -83,8 +85,8 @@ namespace UnityEngine
         public static void PressKey(KeyCode key) { queued.Add(key); }
         /// <summary>The host queues touches, one array per coming frame.</summary>
         public static void QueueTouches(Touch[] frame) { touchFrames.Enqueue(frame); }
-        /// <summary>The host queues mouse positions, one per coming frame (null keeps the last).</summary>
-        public static void QueueMouse(Vector3? position) { mouseFrames.Enqueue(position); }
+        /// <summary>The host queues the mouse, one position (null keeps the last) and button state per coming frame.</summary>
+        public static void QueueMouse(Vector3? position, bool held) { mouseFrames.Enqueue((position, held)); }
         public static void ScrollWheel(float amount) { wheelQueued += amount; }
         public static bool Idle { get { return queued.Count == 0 && touchFrames.Count == 0 && mouseFrames.Count == 0; } }
 
@@ -95,11 +97,16 @@ namespace UnityEngine
             foreach (KeyCode k in queued) { down.Add(k); held.Add(k); }
             queued.Clear();
             current = touchFrames.Count > 0 ? touchFrames.Dequeue() : new Touch[0];
+            bool wasHeld = mouseHeld;
+            mouseHeld = false;
             if (mouseFrames.Count > 0)
             {
-                Vector3? m = mouseFrames.Dequeue();
-                if (m.HasValue) mousePosition = m.Value;
+                var m = mouseFrames.Dequeue();
+                if (m.position.HasValue) mousePosition = m.position.Value;
+                mouseHeld = m.held;
             }
+            mouseDown = mouseHeld && !wasHeld;
+            mouseUp = wasHeld && !mouseHeld;
             wheel = wheelQueued;
             wheelQueued = 0;
         }
@@ -108,6 +115,7 @@ namespace UnityEngine
         {
             down.Clear(); held.Clear(); queued.Clear(); touchFrames.Clear(); mouseFrames.Clear();
             current = new Touch[0]; wheel = wheelQueued = 0; mousePosition = Vector3.zero;
+            mouseHeld = mouseDown = mouseUp = false;
         }
     }
 

@@ -4,12 +4,60 @@
 using System;
 using UnityEngine;
 
-/// <summary>A clickable UI item. SimulateClick fires down, release and click, in that order.</summary>
+/// <summary>
+/// A clickable UI item. SimulateClick fires down, release and click, in that order. The mouse
+/// reaches items as tk2d's UI manager does: a press casts a ray through the pointer from each
+/// camera and the nearest clickable item hit gets down; on release it gets release, and click
+/// when the pointer is still over it.
+/// </summary>
 public class tk2dUIItem : MonoBehaviour
 {
     public event Action<tk2dUIItem> OnDownUIItem;
     public event Action<tk2dUIItem> OnReleaseUIItem;
     public event Action<tk2dUIItem> OnClickUIItem;
+
+    static tk2dUIItem pressed;
+
+    static tk2dUIItem()
+    {
+        Engine.EarlyFrameHooks += Pointer;
+        Engine.ResetHooks += () => pressed = null;
+    }
+
+    static void Pointer()
+    {
+        if (Input.mouseDown)
+        {
+            pressed = UnderPointer();
+            pressed?.OnDownUIItem?.Invoke(pressed);
+        }
+        if (Input.mouseUp && pressed != null)
+        {
+            tk2dUIItem item = pressed;
+            pressed = null;
+            if (!item) return;
+            item.OnReleaseUIItem?.Invoke(item);
+            if (UnderPointer() == item) item.OnClickUIItem?.Invoke(item);
+        }
+    }
+
+    static tk2dUIItem UnderPointer()
+    {
+        tk2dUIItem best = null;
+        float bestDistance = float.MaxValue;
+        foreach (GameObject go in Engine.SceneObjects.ToArray())
+        {
+            Camera cam = go.GetComponent<Camera>();
+            if (cam == null || !cam.enabled || !go.activeInHierarchy) continue;
+            Vector3 p = cam.ScreenToWorldPoint(Input.mousePosition);
+            foreach (RaycastHit hit in Physics.RaycastAll(new Vector3(p.x, p.y, go.transform.position.z - 100000f), Vector3.forward))
+            {
+                tk2dUIItem item = hit.collider.GetComponent<tk2dUIItem>();
+                if (item != null && item.Clickable && hit.distance < bestDistance) { best = item; bestDistance = hit.distance; }
+            }
+        }
+        return best;
+    }
 
     public void SimulateClick()
     {
