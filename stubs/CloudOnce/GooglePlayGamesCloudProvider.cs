@@ -32,7 +32,9 @@ namespace Pribetor.CloudOnce.Internal.Providers
             if (initialized) return;
             initialized = true;
             CloudEvents.RaiseInitializeComplete();
-            if (activateCloudSave && autoCloudLoad) Provider.Storage.Load();
+            if (!activateCloudSave || !autoCloudLoad) return;
+            Engine.Log("[cloudonce] cloud load: signed out, no cloud data");
+            CloudEvents.RaiseCloudLoadComplete(false);
         }
 
         public void SignOut()

@@ -88,7 +88,6 @@ namespace UnityEngine
         /// <summary>The host queues the mouse, one position (null keeps the last) and button state per coming frame.</summary>
         public static void QueueMouse(Vector3? position, bool held) { mouseFrames.Enqueue((position, held)); }
         public static void ScrollWheel(float amount) { wheelQueued += amount; }
-        public static bool Idle { get { return queued.Count == 0 && touchFrames.Count == 0 && mouseFrames.Count == 0; } }
 
         internal static void Advance()
         {
