@@ -783,18 +783,18 @@ public class Boid : MonoBehaviour
 
 		if (aiType == "Slug") {
 			SoundManager.PlaySound ("snail_death");
-			SaveManager.Save(SaveManager.CurrentSlot, "AchievementSlug", 1);
+			SaveManager.Save(SaveManager.CurrentSlot, "AchievementSlug", 1, true);
 			scoring.AddPoints("SlugKill");
 		} else if (aiType == "Stenchling") {
 			SoundManager.PlaySound ("stink_bug_death");
-			SaveManager.Save(SaveManager.CurrentSlot, "AchievementStenchling", 1);
+			SaveManager.Save(SaveManager.CurrentSlot, "AchievementStenchling", 1, true);
 			scoring.AddPoints("StenchlingKill");
 		} else if (aiType == "Worm") {
 			// The partner dies silently, so a pair plays one worm death sound but scores and saves
 			// twice.
 			if(killPartner)
 				SoundManager.PlaySound ("worm_death");
-			SaveManager.Save(SaveManager.CurrentSlot, "AchievementWorm", 1);
+			SaveManager.Save(SaveManager.CurrentSlot, "AchievementWorm", 1, true);
 			scoring.AddPoints("WormKill");
 		}
 

@@ -486,7 +486,7 @@ public class OverlayManager : MonoBehaviour {
         SoundManager.PlaySound("purchase");            
         // The stored amount is the literal 100 while the counter shows FacebookShareEarned, and
         // the popup text in ShowCrud also says 100. All three must be changed together.
-        SaveManager.Save(SaveManager.CurrentSlot, "Coin", 100);
+        SaveManager.Save(SaveManager.CurrentSlot, "Coin", 100, true);
         ShowCoins(true, FacebookShareEarned);
     }
 
@@ -715,7 +715,7 @@ public class OverlayManager : MonoBehaviour {
         SoundManager.PlaySound("purchase");
         // Like the share reward, the 50 is a literal and must be kept equal to the "+50" text and
         // the ShowCoins amount.
-        SaveManager.Save(SaveManager.CurrentSlot, "Coin", 50);
+        SaveManager.Save(SaveManager.CurrentSlot, "Coin", 50, true);
         ShowCoins(true, 50);
 
         DoneAnimating();

@@ -2216,7 +2216,7 @@ public class Player: UnityEngine.MonoBehaviour
         var scores = GetScores(mainController.worldIndex, mainController.levelName);
          var _lb_world = "lb" + mainController.worldIndex;
          var _lb_world_score = scores[0];
-         var _lb_game = "lbtotalscore";
+         var _lb_game = "lbtotalscores";
          var _lb_game_score = scores[1];
          var _lb_level = "lb" + mainController.worldIndex + "_" + levelNum;
          var _lb_level_score = scores[2];
