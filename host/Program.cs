@@ -4,7 +4,7 @@ using System.Globalization;
 namespace Host
 {
     /// <summary>
-    /// dotnet run --project host [--scene NAME] [--data DIR] [--seed N] [--debug-start] [--cheats]; then one command a line on
+    /// dotnet run --project host [--scene NAME] [--data DIR] [--seed N] [--debug-start] [--cheats] [--serve-levels]; then one command a line on
     /// standard input (see README.md). Stops when input ends or on quit.
     /// </summary>
     public static class Program
@@ -13,6 +13,7 @@ namespace Host
         {
             string scene = null, data = null;
             int? seed = null;
+            bool serve = false;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -22,12 +23,20 @@ namespace Host
                     case "--seed": seed = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
                     case "--debug-start": Scenes.DebugStart = true; break;
                     case "--cheats": Scenes.AllowCheating = true; break;
+                    case "--serve-levels": serve = true; break;
                     default:
                         Console.Error.WriteLine("unknown argument: " + args[i]);
                         return 2;
                 }
             }
 
+            LevelServer server = null;
+            if (serve)
+            {
+                server = new LevelServer(UnityEngine.Resources.Root + "/Levels");
+                MainController.levelURL = server.Url;
+                Console.WriteLine("[levels] served at " + server.Url);
+            }
             GameHost.Start(scene, data, seed);
             string line;
             while (!UnityEngine.Engine.QuitRequested && (line = Console.ReadLine()) != null)
@@ -37,6 +46,7 @@ namespace Host
                 if (!GameHost.Execute(line)) break;
             }
             GameHost.Stop();
+            server?.Dispose();
             return 0;
         }
     }
