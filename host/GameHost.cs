@@ -26,6 +26,7 @@ namespace Host
             Scenes.Register();
             lastFocus = null;
             Engine.LoadSceneNow(scene ?? FirstScene);
+            Run(0);
         }
 
         public static void Stop()
@@ -110,7 +111,14 @@ namespace Host
                 Console.WriteLine("[click] no clickable item named " + name);
                 return false;
             }
+            // The pointer is on the item for the moment of the click, as a tap's would be.
+            Vector3 mouse = UnityEngine.Input.mousePosition;
+            Camera cam = Camera.main;
+            for (Transform t = found.transform; t != null; t = t.parent)
+                if (t.GetComponent<Camera>() != null) { cam = t.GetComponent<Camera>(); break; }
+            if (cam != null) UnityEngine.Input.mousePosition = cam.WorldToScreenPoint(found.transform.position);
             found.SimulateClick();
+            UnityEngine.Input.mousePosition = mouse;
             return true;
         }
 

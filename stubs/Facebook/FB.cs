@@ -23,8 +23,8 @@ namespace Facebook.Unity
 
     public static class Constants
     {
-        /// <summary>Headless desktop: not a mobile build.</summary>
-        public static bool IsMobile { get { return false; } }
+        /// <summary>Headless desktop: not a mobile build, unless a test's own code says so (Engine.Reset restores false).</summary>
+        public static bool IsMobile { get; internal set; }
     }
 
     internal sealed class FacebookResult : ILoginResult, IShareResult
@@ -71,6 +71,7 @@ namespace Facebook.Unity
                 IsLoggedIn = false;
                 LoginAnswer = Answer.Cancelled;
                 ShareAnswer = Answer.Cancelled;
+                Constants.IsMobile = false;
             };
         }
 

@@ -140,9 +140,10 @@ namespace Game.Tests
             Assert.True(Play.Logged("[facebook] GetAppLink"));
             Assert.Equal("{\"url\":\"\"}", menu.LastResult.RawResult);
 
-            // The deferred link is offered on mobile only; this is a desktop build.
+            // The deferred link is offered on mobile only.
+            Facebook.Unity.Constants.IsMobile = true;
             Play.Do("gui Fetch Deferred App Link");
-            Assert.True(Play.Logged("[gui] no button \"Fetch Deferred App Link\" on screen"));
+            Assert.True(Play.Logged("[facebook] Mobile.FetchDeferredAppLinkData"));
         }
     }
 }
