@@ -170,11 +170,9 @@ public class FocusManager : MonoBehaviour {
                 item.gameObject.activeSelf &&
                 item.enabled) {
                 
-                Vector2 travel = Vector2.zero;
-                if (focusItem != null) {
-                    travel = item.transform.position - focusItem.transform.position;
-                }
-                // Items at exactly the focused item's position are skipped.
+                // Travel is measured from focusStart, the origin when nothing is focused.
+                Vector2 travel = (Vector2)item.transform.position - focusStart;
+                // Items at exactly the start point are skipped.
                 if (travel.magnitude > 0f) {
                     
                     if (focusDirection == Vector2.up) {
