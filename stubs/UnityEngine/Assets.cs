@@ -160,12 +160,18 @@ namespace UnityEngine
             }
         }
 
+        static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
+
+        /// <summary>A component type by its name, with or without its namespace (the stand-ins' and the game's).</summary>
         internal static Type FindType(string name)
         {
+            if (types.TryGetValue(name, out Type found)) return found;
+            Assembly stubs = typeof(Component).Assembly;
             foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
             {
-                Type t = a.GetType(name, false);
-                if (t != null && typeof(Component).IsAssignableFrom(t)) return t;
+                if (a != stubs && !a.GetReferencedAssemblies().Any(r => r.Name == stubs.GetName().Name)) continue;
+                foreach (Type t in a.GetTypes())
+                    if ((t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t)) return types[name] = t;
             }
             return null;
         }

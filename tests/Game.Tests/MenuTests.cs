@@ -7,22 +7,6 @@ namespace Game.Tests
     /// <summary>The title, its options and the screens it leads to, driven as a player would.</summary>
     public class MenuTests
     {
-        /// <summary>
-        /// A fresh process has no objects and no focus listeners. Engine.Reset marks an earlier test's
-        /// objects destroyed but not their components, so FocusManager's instance would still count as
-        /// alive (the new one then destroys itself); until the engine does it, they are marked here.
-        /// </summary>
-        public MenuTests() { Fresh(); }
-
-        static void Fresh()
-        {
-            foreach (GameObject go in Engine.SceneObjects)
-                foreach (Component c in go.m_components) c.m_destroyed = true;
-            FocusManager.OnFocusChange = null;
-            FocusManager.OnBackButton = null;
-            FocusManager.OnPlayPauseButton = null;
-        }
-
         static tk2dUIItem Focus { get { return FocusManager.GetFocusItem(); } }
         static Transform Item(string name) { return Play.Named(name).transform; }
 
@@ -95,7 +79,6 @@ namespace Game.Tests
             Assert.Equal("Worlds", MainController.loadedScene);
             Assert.Equal(1, SaveManager.PlayerSlots[0].IntroSeen);
 
-            Fresh();
             Play.ToTitle(data);
             Play.Do("click PlayButton", "wait 4");
             Assert.Equal("Worlds", MainController.loadedScene);
@@ -133,7 +116,6 @@ namespace Game.Tests
             Play.Do("Return", "wait 4");
             Assert.Equal(1, SaveManager.PlayerSlots[0].IntroSeen);
 
-            Fresh();
             Play.Start(cheats: true);
             Play.Run(12);
             Play.Do("click CheatButton", "wait 4");

@@ -34,6 +34,9 @@ namespace Game.Tests
             MainController.DidSeeContinue = false;
             SoundManager.musicMuted = false;
             SoundManager.sfxMuted = false;
+            FocusManager.OnFocusChange = null;
+            FocusManager.OnBackButton = null;
+            FocusManager.OnPlayPauseButton = null;
             Scenes.DebugStart = debugStart;
             Scenes.AllowCheating = cheats;
             GameHost.Start(scene, data ?? NewDataFolder(), 1);
