@@ -2661,7 +2661,7 @@ public class Player: UnityEngine.MonoBehaviour
                 punchDidNoDmgWood++;
                 if (punchDidNoDmgWood > 12 && SaveManager.PlayerSlots[SaveManager.CurrentSlot].DynamicTutorials[0] < 3)
                 {
-                    SaveManager.Save(SaveManager.CurrentSlot, "DynamicTutorials", 1, 0);
+                    SaveManager.Save(SaveManager.CurrentSlot, "DynamicTutorials", 1, 0, true);
                     punchDidNoDmgWood = 0;
                     overlayManager.HideTutorial();
                     tutorialTimer = -1;
@@ -2674,7 +2674,7 @@ public class Player: UnityEngine.MonoBehaviour
                 punchDidNoDmgStone++;
                 if (punchDidNoDmgStone > 12 && SaveManager.PlayerSlots[SaveManager.CurrentSlot].DynamicTutorials[1] < 3)
                 {
-                    SaveManager.Save(SaveManager.CurrentSlot, "DynamicTutorials", 1, 1);
+                    SaveManager.Save(SaveManager.CurrentSlot, "DynamicTutorials", 1, 1, true);
                     punchDidNoDmgStone = 0;
                     overlayManager.HideTutorial();
                     tutorialTimer = -1;

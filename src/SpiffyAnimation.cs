@@ -20,6 +20,8 @@ public class SpiffyAnimation : MonoBehaviour
     public float defaultBlendTime = 0.1f;
 
     public SpiffySequenceDef currentSequence;
+    /// <summary>Built by Awake; not copied by Instantiate, so each player has its own.</summary>
+    [System.NonSerialized]
     public Dictionary<string, SpiffyGroup> groups = new Dictionary<string, SpiffyGroup>();
 
     private Dictionary<string, SpiffySprite> parts = new Dictionary<string, SpiffySprite>();

@@ -29,7 +29,29 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
+        Vector3 m_center;
+        bool centerSet;
+
+        /// <summary>
+        /// Unity fits a BoxCollider added to an object that has a renderer to the renderer's bounds; the
+        /// game's blocks set only the size and keep the fitted centre (Block.cs:119-122, 269-272). Adding a
+        /// component gives no hook here, so the centre is fitted to the object's sprite the first time it
+        /// is needed, unless it was set before.
+        /// </summary>
+        public Vector3 center
+        {
+            get
+            {
+                if (!centerSet)
+                {
+                    centerSet = true;
+                    foreach (Component c in gameObject.m_components)
+                        if (c is IBoundsSource s && !c.m_destroyed) { m_center = s.LocalBounds.center; break; }
+                }
+                return m_center;
+            }
+            set { m_center = value; centerSet = true; }
+        }
         public Vector3 size { get; set; } = Vector3.one;
 
         internal override Bounds WorldBounds
@@ -61,6 +83,16 @@ namespace UnityEngine
     public static class Physics
     {
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+        static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+
+        /// <summary>
+        /// HOST API (the project's physics settings): Unity's layer collision matrix. Colliders on two
+        /// ignored layers send each other no trigger messages; the Game scene keeps the blocks' layer-13
+        /// PreCollider off the player, whose TriggerCheck needs a sprite on whatever it touches (Player.cs:3671).
+        /// </summary>
+        internal static void IgnoreLayerCollision(int layer1, int layer2) { ignoredLayers.Add(LayerPair(layer1, layer2)); }
+
+        static (int, int) LayerPair(int a, int b) { return a <= b ? (a, b) : (b, a); }
 
         static List<Collider> Live()
         {
@@ -94,7 +126,7 @@ namespace UnityEngine
                 {
                     var b = items[j];
                     if (!(a.c.isTrigger || b.c.isTrigger) || !(a.body || b.body)) continue;
-                    if (a.c.gameObject == b.c.gameObject || !Overlap(a.b, b.b)) continue;
+                    if (a.c.gameObject == b.c.gameObject || ignoredLayers.Contains(LayerPair(a.c.gameObject.layer, b.c.gameObject.layer)) || !Overlap(a.b, b.b)) continue;
                     var key = Key(a.c, b.c);
                     now.Add(key);
                 }
