@@ -22,7 +22,11 @@ namespace Holoville.HOTween
         /// start values are read when the tween starts, after its delay.</summary>
         public static Tweener To(object p_target, float p_duration, TweenParms p_parms)
         {
-            if (p_target == null) throw new NullReferenceException("HOTween.To: the target is null.");
+            if (p_target == null)
+            {
+                Debug.LogWarning("HOTween.To: the target is null, no tween is made.");
+                return null;
+            }
             if (p_parms == null) p_parms = new TweenParms();
             Tweener tweener = new Tweener(p_target, p_duration, p_parms);
             tweens.Add(tweener);

@@ -97,8 +97,9 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         enum State { Stopped, Playing, Paused }
-        State state = State.Playing;
-        float startedAt = Time.time;
+        // Playing from when it is made (Unity's play-on-awake), also for a copy of a prefab.
+        [NonSerialized] State state = State.Playing;
+        [NonSerialized] float startedAt = Time.time;
         internal float duration = 5f;
         internal bool loop = true;
         public float startLifetime { get; set; } = 5f;

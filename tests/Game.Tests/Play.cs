@@ -37,6 +37,7 @@ namespace Game.Tests
             FocusManager.OnFocusChange = null;
             FocusManager.OnBackButton = null;
             FocusManager.OnPlayPauseButton = null;
+            OverlayManager.isTutorialAnimating = false;
             Scenes.DebugStart = debugStart;
             Scenes.AllowCheating = cheats;
             GameHost.Start(scene, data ?? NewDataFolder(), 1);
