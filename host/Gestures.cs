@@ -24,10 +24,13 @@ namespace Host
             }
             Vector2 start = Center, end = new Vector2(start.x + d.x * SwipeLength, start.y + d.y * SwipeLength);
             Vector2 mid = new Vector2((start.x + end.x) / 2f, (start.y + end.y) / 2f);
+            // The pointer rests at the start for a frame first: the menus read it a frame late.
+            UnityEngine.Input.QueueMouse(start, false);
+            UnityEngine.Input.QueueTouches(new UnityEngine.Touch[0]);
             Touch(start, new Vector2(0, 0), TouchPhase.Began);
             Touch(end, end - start, TouchPhase.Moved);
             Touch(end, new Vector2(0, 0), TouchPhase.Ended);
-            Mouse(start, mid, end, end);
+            Mouse(start, mid, end, end, end);
         }
 
         public static void Tap()

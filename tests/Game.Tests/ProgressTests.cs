@@ -11,26 +11,11 @@ namespace Game.Tests
         /// <summary>Boots to the title, marks the intro as seen (the Intro scene's part) and plays on to Worlds.</summary>
         static void ToWorlds(string data = null, System.Action withSave = null)
         {
-            ForgetLastRun();
             Play.ToTitle(data);
             SaveManager.Save(SaveManager.CurrentSlot, "IntroSeen", 1);
             withSave?.Invoke();
             Play.Do("click PlayButton", "wait 3");
             Assert.NotNull(Play.Find<WorldUIManager>());
-        }
-
-        /// <summary>
-        /// Starts from what a new process has: the last run's components count as destroyed (Engine.Reset
-        /// marks only the GameObjects, so FocusManager.instance would outlive its run) and FocusManager's
-        /// static events lose the handlers of screens that were never disabled.
-        /// </summary>
-        static void ForgetLastRun()
-        {
-            foreach (GameObject go in Engine.SceneObjects)
-                foreach (Component c in go.m_components) c.m_destroyed = true;
-            FocusManager.OnBackButton = null;
-            FocusManager.OnFocusChange = null;
-            FocusManager.OnPlayPauseButton = null;
         }
 
         /// <summary>The live object (active or not) whose path ends with this one.</summary>
@@ -141,7 +126,6 @@ namespace Game.Tests
         public void ProgressSurvivesARestartWithTheSameDataFolder()
         {
             string data = Play.NewDataFolder();
-            ForgetLastRun();
             Play.ToTitle(data);
             SaveManager.Save(SaveManager.CurrentSlot, "IntroSeen", 1);
             Play.Find<MainController>().levelName = "Level_1_01";
