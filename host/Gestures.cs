@@ -22,15 +22,18 @@ namespace Host
                 case "right": d = new Vector2(1, 0); break;
                 default: Console.WriteLine("swipe up|down|left|right"); return;
             }
-            Vector2 start = Center, end = new Vector2(start.x + d.x * SwipeLength, start.y + d.y * SwipeLength);
-            Vector2 mid = new Vector2((start.x + end.x) / 2f, (start.y + end.y) / 2f);
+            // A drag of three even steps: the game's swipe threshold is passed once, on the second step.
+            Vector2 start = Center;
+            Vector2[] steps = new Vector2[4];
+            for (int i = 0; i < 4; i++) steps[i] = new Vector2(start.x + d.x * SwipeLength * i / 3f, start.y + d.y * SwipeLength * i / 3f);
+            Vector2 end = steps[3];
             // The pointer rests at the start for a frame first: the menus read it a frame late.
             UnityEngine.Input.QueueMouse(start, false);
             UnityEngine.Input.QueueTouches(new UnityEngine.Touch[0]);
             Touch(start, new Vector2(0, 0), TouchPhase.Began);
-            Touch(end, end - start, TouchPhase.Moved);
+            for (int i = 1; i < 4; i++) Touch(steps[i], steps[i] - steps[i - 1], TouchPhase.Moved);
             Touch(end, new Vector2(0, 0), TouchPhase.Ended);
-            Mouse(start, mid, end, end, end);
+            Mouse(steps[0], steps[1], steps[2], steps[3], end);
         }
 
         public static void Tap()
