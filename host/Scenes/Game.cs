@@ -14,7 +14,7 @@ namespace Host
         {
             if (UnityEngine.Object.FindObjectOfType<MainController>() == null)
             {
-                BootIntoLevel();
+                Debug.LogError("The Game scene needs the game running: boot, then pick a world and a level.");
                 return;
             }
             // The project's layer collision matrix: the blocks' PreCollider (layer 13) never meets the player.
@@ -114,29 +114,6 @@ namespace Host
             shownX = p.x;
             shownY = p.y;
             Engine.Log("[player] " + p.x + "," + p.y);
-        }
-
-        /// <summary>
-        /// `--scene Game` with no game running: boots as the game does, then, once the title is up, enters
-        /// the level named by the GAME_LEVEL environment variable (default Level_1_01) through
-        /// MainController, as the level menu would.
-        /// </summary>
-        static void BootIntoLevel()
-        {
-            string level = Environment.GetEnvironmentVariable("GAME_LEVEL") ?? "Level_1_01";
-            Application.LoadLevel(GameHost.FirstScene);
-            Action enter = null;
-            enter = () =>
-            {
-                if (!SaveManager.reachedTitleScreen) return;
-                Engine.FrameHooks -= enter;
-                MainController main = UnityEngine.Object.FindObjectOfType<MainController>();
-                main.levelName = level;
-                main.worldIndex = int.Parse(level.Split('_')[1]);
-                main.FadeOutToScene("Game");
-            };
-            Engine.FrameHooks += enter;
-            Engine.ResetHooks += () => Engine.FrameHooks -= enter;
         }
     }
 }
