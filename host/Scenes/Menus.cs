@@ -69,7 +69,9 @@ namespace Host
             GameObject root = Build.Obj("IntroUIManager");
             root.Add<tk2dUIManager>();
             GameObject cam = Build.Camera("tk2dCamera", root);
-            root.Add<IntroUIManager>().skipButton = Build.Button("SkipButton", Build.Anchor(cam, "LowerRight"), -200, 200);
+            IntroUIManager intro = root.Add<IntroUIManager>();
+            intro.continueButton = Build.Button("SkipButton", Build.Anchor(cam, "LowerRight"), -200, 200);
+            intro.nextScene = "Worlds";
         }
 
         static void Outro()
@@ -77,7 +79,7 @@ namespace Host
             GameObject root = Build.Obj("OutroUIManager");
             root.Add<tk2dUIManager>();
             GameObject cam = Build.Camera("tk2dCamera", root);
-            root.Add<OutroUIManager>().continueButton = Build.Button("ContinueButton", Build.Anchor(cam, "LowerRight"), -200, 200);
+            root.Add<ContinueUIManager>().continueButton = Build.Button("ContinueButton", Build.Anchor(cam, "LowerRight"), -200, 200);
         }
 
         static void Cheats()

@@ -1,6 +1,6 @@
 // Stand-in for HOTween (Holoville.HOTween.HOTween and Tweener): real tweens of fields and properties by name,
 // advanced each frame by Time.deltaTime through the engine's frame hooks, with delay, loops, ids, kills and
-// the OnStart / OnUpdate / OnComplete callbacks.
+// the OnStart / OnComplete callbacks.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -54,10 +54,6 @@ namespace Holoville.HOTween
 
         internal static void Remove(Tweener t) { tweens.Remove(t); }
 
-        /// <summary>Tweens alive: running, waiting out a delay, or finished but not auto-killed (for tests).</summary>
-        internal static int TweenCount { get { return tweens.Count; } }
-        internal static IEnumerable<Tweener> Tweens { get { return tweens; } }
-
         internal static void Clear()
         {
             foreach (Tweener t in tweens) t.killed = true;
@@ -96,7 +92,7 @@ namespace Holoville.HOTween
         readonly LoopType loopType;
         readonly EaseType ease;
         readonly bool autoKill;
-        readonly TweenCallbackData onStart, onUpdate, onComplete;
+        readonly TweenCallbackData onStart, onComplete;
         readonly List<PropertyTween> plugs;
         double elapsed;                   // scaled time since creation, delay included
         const double Epsilon = 1e-6;      // float frame times summed: a hair short still counts as reached
@@ -115,7 +111,6 @@ namespace Holoville.HOTween
             ease = p.ease;
             autoKill = p.autoKill;
             onStart = p.onStart;
-            onUpdate = p.onUpdate;
             onComplete = p.onComplete;
             id = p.id;
             // HOTween checks the properties when the tween is made; the values are read at the start.
@@ -143,9 +138,6 @@ namespace Holoville.HOTween
         }
 
         internal bool TargetDestroyed { get { return target is UnityEngine.Object uo && uo.m_destroyed; } }
-        internal bool IsComplete { get { return complete; } }
-        internal bool IsKilled { get { return killed; } }
-        internal object Target { get { return target; } }
 
         internal void Advance(float dt)
         {
@@ -189,7 +181,6 @@ namespace Holoville.HOTween
 
             if (killed) return;
             if (finished) complete = true;
-            Fire(onUpdate, "OnUpdate");
             if (!finished || killed) return;
             Fire(onComplete, "OnComplete");
             if (autoKill) Kill();

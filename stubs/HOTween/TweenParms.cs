@@ -88,7 +88,7 @@ namespace Holoville.HOTween
         internal LoopType loopType = LoopType.Restart;
         internal string id;
         internal bool autoKill = true;                     // HOTween kills a finished tween unless told otherwise
-        internal TweenCallbackData onStart, onUpdate, onComplete;
+        internal TweenCallbackData onStart, onComplete;
 
         /// <summary>Tweens the field or property <paramref name="p_propName"/> of the target to
         /// <paramref name="p_endVal"/> (a value of the member's type, or a PlugVector3Path for a Vector3).</summary>
@@ -122,18 +122,6 @@ namespace Holoville.HOTween
         public TweenParms OnStart(TweenDelegate.TweenCallbackWParms p_function, params object[] p_funcParms)
         {
             onStart = new TweenCallbackData { withParms = p_function, args = p_funcParms ?? new object[0] };
-            return this;
-        }
-
-        /// <summary>Called after every update that changed the values. Not called by src; internal for tests.</summary>
-        internal TweenParms OnUpdate(TweenDelegate.TweenCallback p_function)
-        {
-            onUpdate = new TweenCallbackData { plain = p_function };
-            return this;
-        }
-        internal TweenParms OnUpdate(TweenDelegate.TweenCallbackWParms p_function, params object[] p_funcParms)
-        {
-            onUpdate = new TweenCallbackData { withParms = p_function, args = p_funcParms ?? new object[0] };
             return this;
         }
 

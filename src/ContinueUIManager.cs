@@ -1,13 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// The ending screen, shown when the last level is won. Its button (or Back) returns to the title.
+/// A screen with one button that leads on: the button (or Back) fades to nextScene. The outro uses
+/// it as it is, leading back to the title.
 /// </summary>
-public class OutroUIManager : MonoBehaviour
+public class ContinueUIManager : MonoBehaviour
 {
     public tk2dUIItem continueButton;
+    public string nextScene = "Title";
 
-    MainController mainController;
+    protected MainController mainController;
 
     public void Start()
     {
@@ -17,7 +19,7 @@ public class OutroUIManager : MonoBehaviour
     public void OnEnable()
     {
         continueButton.OnClickUIItem += HandleClick;
-        FocusManager.OnBackButton += GoBack;
+        FocusManager.OnBackButton += LeadOn;
         FocusManager.AddItem(continueButton);
         FocusManager.SetFocus(continueButton);
     }
@@ -25,19 +27,19 @@ public class OutroUIManager : MonoBehaviour
     public void OnDisable()
     {
         continueButton.OnClickUIItem -= HandleClick;
-        FocusManager.OnBackButton -= GoBack;
+        FocusManager.OnBackButton -= LeadOn;
         FocusManager.RemoveItem(continueButton);
     }
 
     void HandleClick(tk2dUIItem clickedItem)
     {
-        GoBack();
+        LeadOn();
     }
 
-    void GoBack()
+    protected virtual void LeadOn()
     {
         // Unhooked first, so a second press during the fade starts no second scene change.
         OnDisable();
-        mainController.FadeOutToScene("Title", 0f, false);
+        mainController.FadeOutToScene(nextScene, 0f, false);
     }
 }
