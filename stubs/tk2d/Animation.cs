@@ -46,7 +46,6 @@ public class tk2dSpriteAnimationClip
     internal int FrameCount { get { return frames == null ? 0 : frames.Length; } }
     /// <summary>Seconds that one pass through the frames takes (infinite when fps is 0 or less).</summary>
     internal float Length { get { return fps > 0f ? FrameCount / fps : float.PositiveInfinity; } }
-    internal bool Ends { get { return wrapMode == WrapMode.Once; } }
 }
 
 /// <summary>

@@ -7,7 +7,6 @@ public class tk2dCamera : MonoBehaviour
 {
     /// <summary>The resolution the art is made for (inspector values; the game's limits use 1536 x 2048).</summary>
     public int nativeResolutionHeight = 2048;
-    internal int nativeResolutionWidth = 1536;
     internal float zoomFactor = 1f;
 
     /// <summary>The resolution drawn at: the screen's.</summary>
