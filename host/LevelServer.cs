@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -10,7 +11,8 @@ namespace Host
     /// <summary>
     /// The level server is not rebuilt: this listener on 127.0.0.1 serves the shipped level folders
     /// (Resources/Levels) the way the game reads them online — a folder as an HTML listing of .txt
-    /// links, a level as its text.
+    /// links sorted by name (as a web server's index is), a level as its text. Each request is logged
+    /// in one line, so a run shows what was downloaded.
     /// </summary>
     public sealed class LevelServer : IDisposable
     {
@@ -18,6 +20,8 @@ namespace Host
         readonly string root;
 
         public string Url { get; }
+        /// <summary>The paths asked for, in order (for tests).</summary>
+        public ConcurrentQueue<string> Served { get; } = new ConcurrentQueue<string>();
 
         public LevelServer(string levelsFolder)
         {
@@ -45,20 +49,29 @@ namespace Host
 
         void Answer(HttpListenerContext context)
         {
-            string path = Path.Combine(root, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/'));
-            string body = null;
+            string asked = Uri.UnescapeDataString(context.Request.Url.AbsolutePath);
+            string path = Path.Combine(root, asked.TrimStart('/'));
+            string body = null, served = "not found";
             if (Directory.Exists(path))
             {
                 StringBuilder html = new StringBuilder("<html><body>\n");
-                foreach (string file in Directory.GetFiles(path, "*.txt"))
+                string[] files = Directory.GetFiles(path, "*.txt");
+                Array.Sort(files, StringComparer.Ordinal);
+                foreach (string file in files)
                 {
                     string name = Path.GetFileName(file);
                     html.Append("<a href=\"").Append(name).Append("\">").Append(name).Append("</a><br>\n");
                 }
                 body = html.Append("</body></html>\n").ToString();
+                served = "listing of " + files.Length + " levels";
             }
             else if (File.Exists(path))
+            {
                 body = File.ReadAllText(path);
+                served = "level text, " + body.Length + " chars";
+            }
+            Served.Enqueue(asked);
+            Console.WriteLine("[levels] GET " + asked + ": " + served);
             if (body == null) context.Response.StatusCode = 404;
             byte[] bytes = Encoding.UTF8.GetBytes(body ?? "Not Found");
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);

@@ -493,7 +493,7 @@ public class LevelLoader : MonoBehaviour {
 				yield return null;
 			} else {
 				string timestamp = "?p=" + System.DateTime.Today.ToFileTimeUtc ();
-				WWW wwwLoader = new WWW (MainController.levelURL + "World%200/" + mainController.levelName + ".txt" + timestamp);
+				WWW wwwLoader = new WWW (MainController.levelURL + "World%20" + mainController.worldIndex + "/" + mainController.levelName + ".txt" + timestamp);
 				yield return wwwLoader;
 
 				if (wwwLoader.error == null) {
