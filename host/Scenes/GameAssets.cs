@@ -174,10 +174,11 @@ namespace Host
             return root;
         }
 
+        /// <summary>A snotball shows a sprite: the player's trigger check reads its name (Player.cs:3671).</summary>
         static GameObject MakeSnotball()
         {
             GameObject go = new GameObject("Snotball");
-            go.AddComponent<tk2dSprite>();
+            go.AddComponent<tk2dSprite>().SetSprite("Snotball");
             Trigger(go, new Vector3(32, 32, 512));
             go.AddComponent<Snotball>();
             return go;
@@ -193,21 +194,36 @@ namespace Host
             return animator;
         }
 
-        /// <summary>A stenchman stands on a block and fires snotballs from its Shooter1.</summary>
+        /// <summary>
+        /// A gun that fires down the screen: a snotball flies along its own -up, and is turned 90
+        /// degrees from its shooter (Stenchman.cs:79, Hank.cs:170).
+        /// </summary>
+        static void Shooter(GameObject root, string name, float x, float y)
+        {
+            Build.Obj(name, root, x, y).transform.localRotation = Quaternion.Euler(0, 0, -90);
+        }
+
+        /// <summary>A stenchman stands on a block and fires snotballs down from its Shooter1.</summary>
         static GameObject MakeStenchman(GameObject snotball)
         {
             GameObject root = new GameObject("Stenchman");
             Animated(root, "StenchmanAnimation", new[] { "idle" }, new[] { "fire", "death" });
             root.AddComponent<Stenchman>().SnotballPrefab = snotball;
-            Build.Obj("Shooter1", root, 0, 40);
+            Shooter(root, "Shooter1", 0, 40);
             return root;
         }
 
-        /// <summary>Hank, the boss of Level_4_25: his health bar and five guns.</summary>
+        /// <summary>
+        /// Hank, the boss of Level_4_25: his picture, as big as his collider (his moves stop where
+        /// its edge meets the arena's, Hank.cs:128-146), his health bar and five guns firing down.
+        /// </summary>
         static GameObject MakeHank(GameObject snotball, GameObject smoke)
         {
             GameObject root = new GameObject("Hank");
             Animated(root, "HankAnimation", new[] { "idle", "rage_loop" }, new[] { "fire", "hit", "rage_start", "death" });
+            tk2dSpriteCollectionData art = tk2dSpriteCollectionData.Create("HankCollection");
+            art.DefineSprite("Hank", 400, 300);
+            root.GetComponent<tk2dSprite>().SetSprite(art, "Hank");
             Trigger(root, new Vector3(400, 300, 512));
             root.AddComponent<Rigidbody2D>();
             Hank hank = root.AddComponent<Hank>();
@@ -215,7 +231,7 @@ namespace Host
             hank.SmokeParticle = smoke;
             Build.Sprite("HP_FG", root, 0, 200);
             Build.Obj("HP_BAR", root, 0, 200).AddComponent<tk2dClippedSprite>();
-            for (int i = 1; i <= 5; i++) Build.Obj("Shooter" + i, root, -200 + 100 * (i - 1), -100);
+            for (int i = 1; i <= 5; i++) Shooter(root, "Shooter" + i, -200 + 100 * (i - 1), -100);
             return root;
         }
     }
