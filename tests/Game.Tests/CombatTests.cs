@@ -31,11 +31,20 @@ namespace Game.Tests
         /// <summary>The weapon tab of the HUD: the weapon's picture and its ammo, or the bombs'.</summary>
         static string Tab(string slot)
         {
-            GameObject hud = Play.Named("GameUIManager/tk2dCamera/HUD/Tab/" + slot);
+            GameObject hud = Play.Named(Hud("Tab/" + slot));
             return hud.GetComponent<tk2dSprite>().GetCurrentSpriteDef().name + " " + hud.transform.Find("Text").GetComponent<tk2dTextMesh>().text;
         }
 
         static void NoExceptions() { Assert.DoesNotContain(Play.Log, l => l.Contains("Exception")); }
+        static string Sprite(Component c) { return c.GetComponent<tk2dSprite>().GetCurrentSpriteDef().name; }
+        static string Hud(string name) { return "GameUIManager/tk2dCamera/HUD/" + name; }
+        static bool Filled(string slot) { return Play.Named(Hud(slot + "/Fill")).transform.localScale == Vector3.one; }
+
+        static void RunUntil(System.Func<bool> done, float seconds)
+        {
+            for (int i = 0; i < seconds * 60 && !done(); i++) Play.Run(1 / 60f);
+            Assert.True(done());
+        }
 
         [Fact]
         public void G3_EachWeaponFiresWithTheAmmoDamageCooldownAndRangeOfTheTable()
@@ -102,8 +111,6 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        static string Sprite(Component c) { return c.GetComponent<tk2dSprite>().GetCurrentSpriteDef().name; }
-
         [Fact]
         public void G4_BlocksCrackAndBreakOverWhatTheyHide_SpikesAndGatesHurt_ASwitchOpensItsGate()
         {
@@ -156,12 +163,6 @@ namespace Game.Tests
             Play.Do("RightArrow", "UpArrow");
             Assert.Equal(new[] { 3, 7 }, new[] { phil.x, phil.y });
             NoExceptions();
-        }
-
-        static void RunUntil(System.Func<bool> done, float seconds)
-        {
-            for (int i = 0; i < seconds * 60 && !done(); i++) Play.Run(1 / 60f);
-            Assert.True(done());
         }
 
         [Fact]
@@ -270,9 +271,6 @@ namespace Game.Tests
             Assert.Equal(1, SaveManager.PlayerSlots[SaveManager.CurrentSlot].AchieveHank);
             NoExceptions();
         }
-
-        static string Hud(string name) { return "GameUIManager/tk2dCamera/HUD/" + name; }
-        static bool Filled(string slot) { return Play.Named(Hud(slot + "/Fill")).transform.localScale == Vector3.one; }
 
         [Fact]
         public void G6_PickUpsScoreAndFillTheHud_TheScoreCountsUpAndLightsTheStar()
