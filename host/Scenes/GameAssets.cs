@@ -196,7 +196,7 @@ namespace Host
 
         /// <summary>
         /// A gun that fires down the screen: a snotball flies along its own -up, and is turned 90
-        /// degrees from its shooter (Stenchman.cs:79, Hank.cs:170).
+        /// degrees from its shooter (Stenchman.cs:79, Hank.cs:169).
         /// </summary>
         static void Shooter(GameObject root, string name, float x, float y)
         {
@@ -215,7 +215,7 @@ namespace Host
 
         /// <summary>
         /// Hank, the boss of Level_4_25: his picture, as big as his collider (his moves stop where
-        /// its edge meets the arena's, Hank.cs:128-146), his health bar and five guns firing down.
+        /// its edge meets the arena's, Hank.cs:135-150), his health bar and five guns firing down.
         /// </summary>
         static GameObject MakeHank(GameObject snotball, GameObject smoke)
         {
