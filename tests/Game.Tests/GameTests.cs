@@ -44,7 +44,7 @@ namespace Game.Tests
                 new[] { s.BreakGrassTotal, s.BreakWoodTotal, s.BreakStoneTotal, s.CoinTotal, s.PillbugNormalTotal, s.WormTotal });
             Assert.True(s.requiredScore > 0);
             Assert.Equal("1,1", Cell);
-            Assert.Equal(new Vector3(2 * 128 + 62, 26 * 128 + 160, 26), loader.ExitPosition);
+            Assert.Equal(new Vector3(2 * 128 + 62 - 768, 26 * 128 + 160 - 1024, 26), loader.ExitPosition);
             Assert.StartsWith("Steel_Toxic_", loader.tileMap[0, 0].objectSprite.GetCurrentSpriteDef().name);
             Assert.StartsWith("Grass_", loader.tileMap[4, 3].objectSprite.GetCurrentSpriteDef().name);
             Assert.Equal("Coin", loader.tileMap[2, 2].objectSprite.GetCurrentSpriteDef().name);
