@@ -12,17 +12,7 @@ namespace Game.Tests
     {
         static LevelLoader loader;
 
-        /// <summary>Boots to the title, then enters the level as the level menu does.</summary>
-        static LevelLoader Enter(string level)
-        {
-            Play.ToTitle();
-            MainController main = Play.Find<MainController>();
-            main.levelName = level;
-            main.worldIndex = int.Parse(level.Split('_')[1]);
-            main.FadeOutToScene("Game");
-            Play.Run(5);
-            return loader = Play.Find<LevelLoader>();
-        }
+        static LevelLoader Enter(string level) { return loader = Play.EnterLevel(level); }
 
         static int Layer(int x, int y) { return loader.tileMap[x, y].objectLayer; }
         static int Hp(int x, int y) { return loader.tileMap[x, y].objectSprite.GetComponent<Block>().hp; }

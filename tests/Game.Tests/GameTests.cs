@@ -7,17 +7,7 @@ namespace Game.Tests
     /// <summary>The Game scene: a level entered from the title as the level menu does, then played by keys.</summary>
     public class GameTests
     {
-        /// <summary>Boots to the title, then enters the level through MainController.</summary>
-        static LevelLoader Enter(string level)
-        {
-            Play.ToTitle();
-            MainController main = Play.Find<MainController>();
-            main.levelName = level;
-            main.worldIndex = int.Parse(level.Split('_')[1]);
-            main.FadeOutToScene("Game");
-            Play.Run(5);
-            return Play.Find<LevelLoader>();
-        }
+        static LevelLoader Enter(string level) { return Play.EnterLevel(level); }
 
         /// <summary>Presses a key and runs the game on for that long (shorter than a host command).</summary>
         static void Press(KeyCode key, float seconds = 1f)

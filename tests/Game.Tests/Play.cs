@@ -61,6 +61,18 @@ namespace Game.Tests
             Assert.True(SaveManager.reachedTitleScreen, "the title screen was not reached");
         }
 
+        /// <summary>Boots to the title, then enters the level through MainController, as the level menu does.</summary>
+        internal static LevelLoader EnterLevel(string level)
+        {
+            ToTitle();
+            MainController main = Find<MainController>();
+            main.levelName = level;
+            main.worldIndex = int.Parse(level.Split('_')[1]);
+            main.FadeOutToScene("Game");
+            Run(5);
+            return Find<LevelLoader>();
+        }
+
         internal static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
         internal static GameObject Named(string name) { return GameObject.Find(name); }
         internal static bool Logged(string text) { return Log.Exists(l => l.Contains(text)); }

@@ -8,15 +8,10 @@ namespace Game.Tests
     /// <summary>The end of a level: the stink's defeat and its continue, the exit's victory, and a crud found.</summary>
     public class WinLoseTests
     {
-        /// <summary>Boots a new game (200 coins) to the title, then enters the level as the level menu does.</summary>
+        /// <summary>Enters the level on a new game (200 coins); the overlays' anchor.</summary>
         static Transform Enter(string level)
         {
-            Play.ToTitle();
-            MainController main = Play.Find<MainController>();
-            main.levelName = level;
-            main.worldIndex = 1;
-            main.FadeOutToScene("Game");
-            Play.Run(5);
+            Play.EnterLevel(level);
             return Play.Find<OverlayManager>().centerAnchor.transform;
         }
 
