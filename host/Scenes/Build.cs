@@ -53,6 +53,17 @@ namespace Host
             return cam;
         }
 
+        /// <summary>A paged menu's root: the UI manager, the main camera and a full-screen drag surface behind the items.</summary>
+        internal static GameObject PagedScreen(string name, out tk2dUIItem scroll)
+        {
+            GameObject root = Obj(name);
+            root.Add<tk2dUIManager>();
+            Camera("Camera", root, "MainCamera").transform.localPosition = new Vector3(0, 0, -10);
+            scroll = Button("ScrollButton", root, 0, 0, 10);
+            scroll.GetComponent<BoxCollider>().size = new Vector3(Screen.width, Screen.height, 1);
+            return root;
+        }
+
         internal static GameObject Anchor(GameObject cam, string which) { return cam.transform.Find("Anchor (" + which + ")").gameObject; }
     }
 }

@@ -10,12 +10,7 @@ namespace Host
         /// </summary>
         static void Worlds()
         {
-            GameObject root = Build.Obj("Worlds");
-            root.Add<tk2dUIManager>();
-            Build.Camera("Camera", root, "MainCamera").transform.localPosition = new Vector3(0, 0, -10);
-
-            tk2dUIItem scroll = Build.Button("ScrollButton", root, 0, 0, 10);
-            scroll.GetComponent<BoxCollider>().size = new Vector3(1536, 2048, 1);
+            GameObject root = Build.PagedScreen("Worlds", out tk2dUIItem scroll);
             tk2dUIItem close = Build.Button("CloseButton", root, -640, 900, -5);
 
             GameObject title = Build.Obj("ScrollTitle", root);
