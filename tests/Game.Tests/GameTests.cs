@@ -30,7 +30,7 @@ namespace Game.Tests
 
             Assert.Equal(new[] { 11, 28 }, new[] { loader.mapWidth, loader.mapHeight });
             Scoring s = Play.Find<Scoring>();
-            Assert.Equal(new[] { 3, 1, 1, 2, 1, 2 },
+            Assert.Equal(new[] { 3, 1, 1, 2, 3, 2 },
                 new[] { s.BreakGrassTotal, s.BreakWoodTotal, s.BreakStoneTotal, s.CoinTotal, s.PillbugNormalTotal, s.WormTotal });
             Assert.True(s.requiredScore > 0);
             Assert.Equal("1,1", Cell);

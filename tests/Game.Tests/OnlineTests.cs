@@ -18,7 +18,7 @@ namespace Game.Tests
                     Play.Start(debugStart: true);
                     Play.Run(2);
                     Play.Do("gui Continue", "wait 12");
-                    Assert.Equal(10 + 2 + 2 + 25, SaveManager.LevelList.Count);
+                    Assert.Equal(4 * 25, SaveManager.LevelList.Count);
                     Assert.Equal("1:Level_1_01", SaveManager.LevelList[0]);
                     Assert.Contains("4:Level_4_25", SaveManager.LevelList);
 
