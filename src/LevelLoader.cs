@@ -43,11 +43,11 @@ public class LevelLoader : MonoBehaviour {
 	public const int tUnderCrud = 1 + offsetUnder;
 	public const int tUnderPillbug = 2 + offsetUnder;
 
-	public const int tUnderOneWayRight = 3 + offsetUnder;
-	public const int tUnderOneWayDown = 4 + offsetUnder;
-	public const int tUnderOneWayLeft = 5 + offsetUnder;
-	public const int tUnderOneWayUp = 6 + offsetUnder;
-	public const int tUnderTrigger = 7 + offsetUnder;
+	public const int tUnderOneWayRight = 4 + offsetUnder;
+	public const int tUnderOneWayDown = 5 + offsetUnder;
+	public const int tUnderOneWayLeft = 6 + offsetUnder;
+	public const int tUnderOneWayUp = 7 + offsetUnder;
+	public const int tUnderTrigger = 8 + offsetUnder;
 
 	public const int tSpikeAll = 17;
 	public const int tSpikeD = 18;

@@ -1836,7 +1836,9 @@ public class Player: UnityEngine.MonoBehaviour
         SoundManager.PlaySound("in_the_hole");
         yield return new UnityEngine.WaitForSeconds(0.5f);
         SoundManager.PlaySound("portal_close");
-        levelLoader.tileMap[x, y].objectSprite.GetComponent<tk2dSpriteAnimator>().Play("close");
+        // The boss level's trophy exit has no portal animator to close.
+        var portal = levelLoader.tileMap[x, y].objectSprite.GetComponent<tk2dSpriteAnimator>();
+        if (portal != null) portal.Play("close");
     }
 
     /// <summary>

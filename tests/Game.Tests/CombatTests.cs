@@ -126,7 +126,7 @@ namespace Game.Tests
             Play.Do("Return");
             Assert.StartsWith("Pilbug Scared", Sprite(loader.tileMap[5, 1].objectSprite));
             Play.Do("RightArrow", "UpArrow", "Return");
-            Assert.Equal("Conveyor-Belts_01", Sprite(loader.tileMap[7, 4].objectSprite));
+            Assert.Equal("Conveyor-Belts_04", Sprite(loader.tileMap[7, 4].objectSprite));
 
             // The conveyor carries the player left into the spiked block, which hurts and throws back.
             Play.Do("UpArrow", "wait 2");
@@ -259,6 +259,10 @@ namespace Game.Tests
             Stage(hank, 7, 67);
             Assert.True(hank == null);
             Assert.Equal(1, SaveManager.PlayerSlots[SaveManager.CurrentSlot].AchieveHank);
+
+            // Up through his last gate to the trophy: the boss level is won.
+            Play.Do("UpArrow", "wait 3");
+            Assert.NotNull(Play.Find<OverlayManager>().centerAnchor.transform.Find("Victory"));
             NoExceptions();
         }
 

@@ -55,7 +55,7 @@ namespace Game.Tests
             Assert.Equal("Crud", loader.tileMap[2, 3].objectSprite.name);
             Assert.True(loader.gameuimanager.crudhud.activeSelf);
             Assert.True(loader.tileMap[3, 6].decorationExists);
-            Assert.Equal("Help_Icon", loader.tileMap[1, 7].backgroundSprite.GetCurrentSpriteDef().name);
+            Assert.Equal("Help_Icon", loader.tileMap[3, 7].backgroundSprite.GetCurrentSpriteDef().name);
             Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
         }
 
@@ -94,7 +94,7 @@ namespace Game.Tests
             Play.Run(1);
             Assert.Equal("Idle", anim.currentSequence.name);
             Press(KeyCode.LeftArrow, 2.5f);
-            Assert.Equal("1,4", Cell);
+            Assert.Equal(new[] { "1,4", "Conveyor-Belts_01" }, new[] { Cell, loader.tileMap[1, 2].objectSprite.GetCurrentSpriteDef().name });
             Assert.True(Play.Find<Scoring>().currentScore > 0);
 
             // Into the wall: a turn on the spot. A tap early in a roll hops back.
