@@ -22,10 +22,4 @@ public static class CryptoPlayerPrefs
     {
         return PlayerPrefs.HasKey(Prefix + key);
     }
-
-    /// <summary>Not called by the game (nothing in src writes a CryptoPlayerPrefs key); for tests that need an old save's marker.</summary>
-    internal static void SetInt(string key, int value)
-    {
-        PlayerPrefs.SetInt(Prefix + key, value);
-    }
 }

@@ -104,7 +104,7 @@ namespace Host
 
         static tk2dSpriteAnimation Library(string name, tk2dSpriteAnimationClip.WrapMode wrap, params string[] clips)
         {
-            tk2dSpriteAnimation lib = tk2dSpriteAnimation.Create(name, false);
+            tk2dSpriteAnimation lib = tk2dSpriteAnimation.Create(name);
             Clip(lib, wrap, clips);
             return lib;
         }

@@ -1,6 +1,5 @@
 // Stand-in for HOTween's property plug-ins: one tweened field or property of a target, found by name through
-// reflection, interpolated for float, double, int, Vector2, Vector3 (also along a PlugVector3Path), Color and
-// Quaternion.
+// reflection, interpolated for float, Vector3 (also along a PlugVector3Path) and Color.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -9,7 +8,7 @@ namespace Holoville.HOTween
 {
     internal sealed class PropertyTween
     {
-        enum Kind { Float, Double, Int, Vector2, Vector3, Path, Color, Quaternion }
+        enum Kind { Float, Vector3, Path, Color }
 
         const BindingFlags Declared = BindingFlags.Instance | BindingFlags.DeclaredOnly;
 
@@ -17,7 +16,7 @@ namespace Holoville.HOTween
         readonly PropertyInfo property;
         readonly FieldInfo field;
         readonly Kind kind;
-        readonly object end;          // the end value, already converted to the member's type
+        readonly object end;          // the end value, of the member's type
         readonly Vector3[] pathPoints;
         object start;
         Vector3[] path;               // start value, then the path's points
@@ -79,39 +78,12 @@ namespace Holoville.HOTween
 
         static bool Convert(Type memberType, object value, out Kind kind, out object end, out Vector3[] points)
         {
-            kind = Kind.Float; end = null; points = null;
-            if (value == null) return false;
-            try
-            {
-                if (memberType == typeof(float) && IsNumber(value)) { kind = Kind.Float; end = System.Convert.ToSingle(value); return true; }
-                if (memberType == typeof(double) && IsNumber(value)) { kind = Kind.Double; end = System.Convert.ToDouble(value); return true; }
-                if (memberType == typeof(int) && IsNumber(value)) { kind = Kind.Int; end = System.Convert.ToDouble(value); return true; }
-            }
-            catch (OverflowException) { return false; }
-            if (memberType == typeof(Vector3))
-            {
-                if (value is PlugVector3Path plug) { kind = Kind.Path; points = plug.points; return true; }
-                if (value is Vector3 v3) { kind = Kind.Vector3; end = v3; return true; }
-                if (value is Vector2 v2) { kind = Kind.Vector3; end = (Vector3)v2; return true; }
-            }
-            if (memberType == typeof(Vector2))
-            {
-                if (value is Vector2 v2) { kind = Kind.Vector2; end = v2; return true; }
-                if (value is Vector3 v3) { kind = Kind.Vector2; end = (Vector2)v3; return true; }
-            }
-            if (memberType == typeof(Color) && value is Color c) { kind = Kind.Color; end = c; return true; }
-            if (memberType == typeof(Quaternion))
-            {
-                if (value is Quaternion q) { kind = Kind.Quaternion; end = q; return true; }
-                if (value is Vector3 euler) { kind = Kind.Quaternion; end = Quaternion.Euler(euler); return true; }
-            }
+            kind = Kind.Float; end = value; points = null;
+            if (memberType == typeof(float) && value is float) return true;
+            if (memberType == typeof(Vector3) && value is PlugVector3Path plug) { kind = Kind.Path; points = plug.points; return true; }
+            if (memberType == typeof(Vector3) && value is Vector3) { kind = Kind.Vector3; return true; }
+            if (memberType == typeof(Color) && value is Color) { kind = Kind.Color; return true; }
             return false;
-        }
-
-        static bool IsNumber(object v)
-        {
-            return v is float || v is double || v is int || v is long || v is short || v is byte || v is decimal ||
-                v is uint || v is ulong || v is ushort || v is sbyte;
         }
 
         static void Warn(object target, string name, string problem)
@@ -139,9 +111,6 @@ namespace Holoville.HOTween
             object current = Get(target);
             switch (kind)
             {
-                case Kind.Float: start = (float)current; break;
-                case Kind.Double: start = (double)current; break;
-                case Kind.Int: start = (double)(int)current; break;
                 case Kind.Path:
                 {
                     path = new Vector3[pathPoints.Length + 1];
@@ -161,23 +130,14 @@ namespace Holoville.HOTween
         {
             object value;
             if (f == 1f && kind != Kind.Path)   // exactly the end value, free of rounding
-                value = kind == Kind.Int ? (object)(int)Math.Round((double)end) : end;
+                value = end;
             else if (f == 0f && kind != Kind.Path)
-                value = kind == Kind.Int ? (object)(int)(double)start : start;
+                value = start;
             else switch (kind)
             {
                 case Kind.Float: { float a = (float)start, b = (float)end; value = a + (b - a) * f; break; }
-                case Kind.Double: { double a = (double)start, b = (double)end; value = a + (b - a) * f; break; }
-                case Kind.Int: { double a = (double)start, b = (double)end; value = (int)Math.Round(a + (b - a) * f); break; }
-                case Kind.Vector2:
-                {
-                    Vector2 a = (Vector2)start, b = (Vector2)end;
-                    value = new Vector2(a.x + (b.x - a.x) * f, a.y + (b.y - a.y) * f);
-                    break;
-                }
                 case Kind.Vector3: value = Vector3.LerpUnclamped((Vector3)start, (Vector3)end, f); break;
                 case Kind.Color: value = Color.LerpUnclamped((Color)start, (Color)end, f); break;
-                case Kind.Quaternion: value = Quaternion.LerpUnclamped((Quaternion)start, (Quaternion)end, f); break;
                 case Kind.Path: value = PointOnPath(f); break;
                 default: return;
             }

@@ -21,16 +21,12 @@ namespace Holoville.HOTween
     public enum EaseType
     {
         Linear,
-        EaseInSine, EaseOutSine, EaseInOutSine,
-        EaseInQuad, EaseOutQuad, EaseInOutQuad,
+        EaseOutSine,
+        EaseOutQuad, EaseInOutQuad,
         EaseInCubic, EaseOutCubic, EaseInOutCubic,
-        EaseInQuart, EaseOutQuart, EaseInOutQuart,
-        EaseInQuint, EaseOutQuint, EaseInOutQuint,
-        EaseInExpo, EaseOutExpo, EaseInOutExpo,
-        EaseInCirc, EaseOutCirc, EaseInOutCirc,
-        EaseInElastic, EaseOutElastic, EaseInOutElastic,
-        EaseInBack, EaseOutBack, EaseInOutBack,
-        EaseInBounce, EaseOutBounce, EaseInOutBounce,
+        EaseInExpo, EaseOutExpo,
+        EaseInBack, EaseOutBack,
+        EaseOutBounce,
     }
 
     /// <summary>Restart plays each loop from the start; Yoyo plays every other loop backwards (the eased curve

@@ -168,8 +168,6 @@ namespace InControl
             control = keyCombo;
         }
 
-        internal KeyCombo Control { get { return control; } }
-
         public override float GetValue(InputDevice inputDevice)
         {
             return control.IsPressed ? 1f : 0f;

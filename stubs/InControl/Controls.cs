@@ -27,8 +27,6 @@ namespace InControl
         /// after that; never in the update of the press itself.</summary>
         public bool WasRepeated { get { return repeated; } }
 
-        internal bool IsPressed { get { return state; } }
-
         /// <summary>Takes this frame's value; dt is the time since the last update.</summary>
         internal void UpdateWithValue(float newValue, float dt)
         {

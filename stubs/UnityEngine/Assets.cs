@@ -79,15 +79,7 @@ namespace UnityEngine
             {
                 case ".txt": return new TextAsset { m_name = name, text = File.ReadAllText(file) };
                 case ".prefab": return Prefab.Parse(name, File.ReadAllLines(file));
-                case ".png":
-                    Texture2D t = new Texture2D { m_name = name };
-                    byte[] png = File.ReadAllBytes(file);
-                    if (png.Length >= 24)
-                    {
-                        t.width = (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19];
-                        t.height = (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23];
-                    }
-                    return t;
+                case ".png": return new Texture2D { m_name = name };
                 default:
                     return new AudioClip { m_name = name, length = name.EndsWith("_loop") ? 4f : 1f };
             }

@@ -22,54 +22,29 @@ public class tk2dSpriteAnimationClip
     {
         /// <summary>Plays the frames over and over.</summary>
         Loop,
-        /// <summary>Plays all frames once, then loops from loopStart to the end.</summary>
-        LoopSection,
         /// <summary>Plays the frames once, then stops on the last and completes.</summary>
         Once,
-        /// <summary>Plays forward, then backward, over and over.</summary>
-        PingPong,
-        /// <summary>Shows one random frame and stays on it.</summary>
-        RandomFrame,
-        /// <summary>Shows a random frame at each frame step, over and over.</summary>
-        RandomLoop,
-        /// <summary>Shows the first frame and stays on it.</summary>
-        Single,
     }
 
     public string name;
     public float fps = 30f;
     public tk2dSpriteAnimationFrame[] frames = new tk2dSpriteAnimationFrame[0];
     public WrapMode wrapMode = WrapMode.Loop;
-    /// <summary>First frame of the looped part of a LoopSection clip.</summary>
-    internal int loopStart;
 
     internal int FrameCount { get { return frames == null ? 0 : frames.Length; } }
-    /// <summary>Seconds that one pass through the frames takes (infinite when fps is 0 or less).</summary>
-    internal float Length { get { return fps > 0f ? FrameCount / fps : float.PositiveInfinity; } }
 }
 
-/// <summary>
-/// A library of clips. A placeholder library (<see cref="Create"/> with placeholder true) makes a clip
-/// for any unknown name: Once, 30 fps, 15 frames that show no particular sprite (0.5 s). A library made
-/// with AddComponent (as the game's own code does) is not a placeholder.
-/// </summary>
+/// <summary>A library of clips.</summary>
 public class tk2dSpriteAnimation : MonoBehaviour
 {
     public tk2dSpriteAnimationClip[] clips = new tk2dSpriteAnimationClip[0];
-    /// <summary>Placeholder libraries make missing clips on demand.</summary>
-    internal bool placeholder;
-
-    internal const float PlaceholderFps = 30f;
-    internal const int PlaceholderFrames = 15;
-
-    /// <summary>The clip of that name, made on demand in a placeholder library, or null.</summary>
+    /// <summary>The clip of that name, or null.</summary>
     internal tk2dSpriteAnimationClip GetClipByName(string clipName)
     {
         if (clips != null)
             foreach (tk2dSpriteAnimationClip c in clips)
                 if (c != null && c.name == clipName) return c;
-        if (!placeholder || clipName == null) return null;
-        return AddClip(clipName, PlaceholderFps, PlaceholderFrames, tk2dSpriteAnimationClip.WrapMode.Once);
+        return null;
     }
 
     internal tk2dSpriteAnimationClip FirstClip
@@ -86,14 +61,12 @@ public class tk2dSpriteAnimation : MonoBehaviour
     // ---------------------------------------------------------------- host API (public for the host and tests)
 
     /// <summary>HOST API. Makes a library as an asset (outside the scene, so scene loads keep it).</summary>
-    public static tk2dSpriteAnimation Create(string name, bool placeholder = true)
+    public static tk2dSpriteAnimation Create(string name)
     {
         using (Engine.AssetScope())
         {
             GameObject go = new GameObject(name);
-            tk2dSpriteAnimation lib = go.AddComponent<tk2dSpriteAnimation>();
-            lib.placeholder = placeholder;
-            return lib;
+            return go.AddComponent<tk2dSpriteAnimation>();
         }
     }
 
@@ -130,7 +103,6 @@ internal sealed class tk2dClipPlayer
     internal float ClipTime { get; private set; }
     /// <summary>The frame shown now (index into Clip.frames).</summary>
     internal int Frame { get; private set; }
-    int lastStep = -1;
 
     /// <summary>The frame record shown now, or null.</summary>
     internal tk2dSpriteAnimationFrame CurrentFrame
@@ -149,9 +121,6 @@ internal sealed class tk2dClipPlayer
         Playing = clip != null;
         Paused = false;
         ClipTime = Math.Max(0f, startTime);
-        lastStep = -1;
-        if (clip != null && clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.RandomFrame)
-            Frame = clip.FrameCount > 0 ? UnityEngine.Random.Range(0, clip.FrameCount) : 0;
         UpdateFrame();
     }
 
@@ -165,12 +134,10 @@ internal sealed class tk2dClipPlayer
     {
         if (Clip == null) return;
         ClipTime = Clip.fps > 0f ? Math.Max(0, frame) / Clip.fps : 0f;
-        lastStep = -1;
         UpdateFrame();
     }
 
     internal void Stop() { Playing = false; Paused = false; }
-    internal void Pause() { if (Playing) Paused = true; }
     internal void Resume() { Paused = false; }
 
     /// <summary>Moves the clip on by dt seconds. Returns true when a clip that ends reached its end now (it stops).</summary>
@@ -196,38 +163,7 @@ internal sealed class tk2dClipPlayer
         }
         if (n == 0) { Frame = 0; return false; }
         int step = clip.fps > 0f ? (int)Math.Floor(ClipTime * clip.fps + Epsilon) : 0;
-        switch (clip.wrapMode)
-        {
-            case tk2dSpriteAnimationClip.WrapMode.Once:
-                Frame = Math.Min(step, n - 1);
-                break;
-            case tk2dSpriteAnimationClip.WrapMode.Loop:
-                Frame = step % n;
-                break;
-            case tk2dSpriteAnimationClip.WrapMode.LoopSection:
-            {
-                int start = Math.Max(0, Math.Min(clip.loopStart, n - 1));
-                Frame = step < n ? step : start + (step - start) % (n - start);
-                break;
-            }
-            case tk2dSpriteAnimationClip.WrapMode.PingPong:
-            {
-                int period = Math.Max(1, 2 * n - 2);
-                int p = step % period;
-                Frame = n == 1 ? 0 : (p < n ? p : period - p);
-                break;
-            }
-            case tk2dSpriteAnimationClip.WrapMode.RandomLoop:
-                if (step != lastStep) Frame = UnityEngine.Random.Range(0, n);
-                break;
-            case tk2dSpriteAnimationClip.WrapMode.RandomFrame:
-                if (Frame >= n) Frame = 0;
-                break;
-            case tk2dSpriteAnimationClip.WrapMode.Single:
-                Frame = 0;
-                break;
-        }
-        lastStep = step;
+        Frame = clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Once ? Math.Min(step, n - 1) : step % n;
         return false;
     }
 }
@@ -260,12 +196,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
     /// <summary>The clip last played (it stays after the clip stops or ends).</summary>
     public tk2dSpriteAnimationClip CurrentClip { get { return player.Clip; } }
 
-    internal bool Playing { get { return player.Playing; } }
-    internal bool Paused { get { return player.Paused; } }
-    internal int CurrentFrame { get { return player.Frame; } }
-    internal tk2dClipPlayer Player { get { return player; } }
-
-    /// <summary>The library's clip of that name (made on demand by a placeholder library), or null.</summary>
+    /// <summary>The library's clip of that name, or null.</summary>
     public tk2dSpriteAnimationClip GetClipByName(string name)
     {
         return library == null ? null : library.GetClipByName(name);
@@ -323,8 +254,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
     }
 
     public void Stop() { player.Stop(); }
-    internal void Pause() { player.Pause(); }
-    internal void Resume() { player.Resume(); }
 
     void Start()
     {

@@ -16,18 +16,13 @@ public class tk2dSpriteDefinition
 }
 
 /// <summary>
-/// A sprite collection. Sprite ids are indices into its definition list. A placeholder collection
-/// (the default for one made by AddComponent or <see cref="Create"/>) takes any name: an unknown name
-/// gets a new 128 x 128 definition and the next id. A strict one (placeholder false) knows only the
-/// names defined with <see cref="DefineSprite"/>: GetSpriteIdByName answers -1 and GetSpriteDefinition
-/// null for others.
+/// A sprite collection. Sprite ids are indices into its definition list. It takes any name: an unknown
+/// name gets a new 128 x 128 definition and the next id.
 /// </summary>
 public class tk2dSpriteCollectionData : MonoBehaviour
 {
     internal const float DefaultSpriteSize = 128f;
 
-    /// <summary>Placeholder collections make a definition for any name asked for.</summary>
-    internal bool placeholder = true;
     internal List<tk2dSpriteDefinition> spriteDefinitions = new List<tk2dSpriteDefinition>();
     [NonSerialized] Dictionary<string, int> byName;
     [NonSerialized] int indexedCount;
@@ -35,17 +30,16 @@ public class tk2dSpriteCollectionData : MonoBehaviour
     /// <summary>The collection to use at run time (itself: there are no platform variants).</summary>
     public tk2dSpriteCollectionData inst { get { return this; } }
 
-    /// <summary>The id of the named sprite (made on demand in a placeholder collection), or -1.</summary>
+    /// <summary>The id of the named sprite (made on demand), or -1 for no name.</summary>
     public int GetSpriteIdByName(string name)
     {
         if (name == null) return -1;
         Dictionary<string, int> map = Index();
         if (map.TryGetValue(name, out int id)) return id;
-        if (!placeholder) return -1;
         return Add(name, DefaultSpriteSize, DefaultSpriteSize);
     }
 
-    /// <summary>The named sprite's definition (made on demand in a placeholder collection), or null.</summary>
+    /// <summary>The named sprite's definition (made on demand), or null for no name.</summary>
     public tk2dSpriteDefinition GetSpriteDefinition(string name)
     {
         return GetDefinition(GetSpriteIdByName(name));
@@ -82,18 +76,13 @@ public class tk2dSpriteCollectionData : MonoBehaviour
 
     // ---------------------------------------------------------------- host API (public for the host and tests)
 
-    /// <summary>
-    /// HOST API. Makes a collection as an asset (outside the scene, so scene loads keep it):
-    /// placeholder true takes any sprite name; false knows only the names given to DefineSprite.
-    /// </summary>
-    public static tk2dSpriteCollectionData Create(string name, bool placeholder = true)
+    /// <summary>HOST API. Makes a collection as an asset (outside the scene, so scene loads keep it).</summary>
+    public static tk2dSpriteCollectionData Create(string name)
     {
         using (Engine.AssetScope())
         {
             GameObject go = new GameObject(name);
-            tk2dSpriteCollectionData c = go.AddComponent<tk2dSpriteCollectionData>();
-            c.placeholder = placeholder;
-            return c;
+            return go.AddComponent<tk2dSpriteCollectionData>();
         }
     }
 
@@ -110,12 +99,12 @@ public class tk2dSpriteCollectionData : MonoBehaviour
 
     static tk2dSpriteCollectionData shared;
 
-    /// <summary>The shared placeholder collection that a sprite without a collection falls back to.</summary>
+    /// <summary>The shared collection that a sprite without a collection falls back to.</summary>
     internal static tk2dSpriteCollectionData Default
     {
         get
         {
-            if (ReferenceEquals(shared, null) || shared.m_destroyed) shared = Create("DefaultCollection", true);
+            if (ReferenceEquals(shared, null) || shared.m_destroyed) shared = Create("DefaultCollection");
             return shared;
         }
     }

@@ -239,7 +239,7 @@ public class tk2dSpriteFromTexture : MonoBehaviour
         var key = (texture, ppm, anchor);
         if (!built.TryGetValue(key, out tk2dSpriteCollectionData coll) || coll == null)
         {
-            coll = tk2dSpriteCollectionData.Create(texture.name, false);
+            coll = tk2dSpriteCollectionData.Create(texture.name);
             float w = texture.width / ppm, h = texture.height / ppm;
             coll.DefineSprite(texture.name, w, h);
             coll.spriteDefinitions[0].center = tk2dBaseSprite.AnchorCenter(anchor, w, h);
