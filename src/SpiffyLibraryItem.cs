@@ -6,11 +6,10 @@ using System.Collections.Generic;
 /// animated (null for a static sprite), the properties its poses tween, and its offset from the
 /// pose origin.
 /// </summary>
-public class SpiffyLibraryItem
-{
-    public string name;
-    public ArrayList frames;
-    public List<string> tweenedProperties = new List<string>();
-    public float xOffset;
-    public float yOffset;
+public class SpiffyLibraryItem {
+	public string name;
+	public ArrayList frames;
+	public List<string> tweenedProperties = new List<string>();
+	public float xOffset;
+	public float yOffset;
 }

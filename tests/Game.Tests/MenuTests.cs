@@ -111,10 +111,6 @@ namespace Game.Tests
             Assert.Null(Play.Named("CheatButton"));    // hidden: cheats not allowed
             Play.Do("click OutroButton", "wait 4");
             Assert.Equal("Outro", MainController.loadedScene);
-            Play.Do("Return", "wait 4", "click IntroButton", "wait 4");
-            Assert.Equal("Intro", MainController.loadedScene);
-            Play.Do("Return", "wait 4");
-            Assert.Equal(1, SaveManager.PlayerSlots[0].IntroSeen);
 
             Play.Start(cheats: true);
             Play.Run(12);

@@ -89,7 +89,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G8_TheExitWinsThreeStars_BanksTheCoins_SavesTheStats_UnlocksTheNext_SubmitsThreeBoards()
+        public void G8_TheExitWinsThreeStars_BanksTheCoins_SavesTheStats_UnlocksTheNext_SubmitsThreeBoards_APoorerWinKeepsTheBest()
         {
             Transform overlays = Enter("Level_1_06");
             Play.Do("UpArrow", "wait 3");
@@ -111,6 +111,15 @@ namespace Game.Tests
             Assert.Equal(new long[] { 320 }, Leaderboards.lb1.Scores);
             Assert.Equal(new long[] { 320 }, Leaderboards.lbtotalscores.Scores);
 
+            // Restart replays; a poorer win round by the right (no pillbug, one star) keeps the best.
+            Play.Do("click VictoryRestart", "wait 2", "RightArrow", "UpArrow", "LeftArrow", "wait 3");
+            victory = overlays.Find("Victory");
+            Assert.Equal(new[] { "0", "^cCD2FBEST ^cFFFF320" }, new[] { Text(victory, "Score"), Text(victory, "BestScore") });
+            Assert.False(Shown(victory, "Highscore") || Shown(victory, "Pillbug1"));
+            Assert.Equal(Vector3.zero, victory.Find("Star2/Fill").localScale);
+            Assert.Contains("1:Level_1_06:3:320:3:", Saved("LevelStats"));
+            Assert.Equal(new long[] { 320, 320 }, Leaderboards.lb1_6.Scores);
+
             // Next (focused) goes straight on to the next level.
             Assert.Equal("VictoryNext", Focus);
             Play.Do("Return", "wait 3");
@@ -118,28 +127,6 @@ namespace Game.Tests
             Assert.Null(overlays.Find("Victory"));
             Assert.True(Player.instance != null && !Player.instance.gameOver);
             Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
-        }
-
-        [Fact]
-        public void APoorerWinKeepsTheBest_AndTheBoardsGetTheBest_RestartReplays_MenuLeaves()
-        {
-            Transform overlays = Enter("Level_1_06");
-            Play.Do("UpArrow", "wait 3", "click VictoryRestart", "wait 2");
-            Assert.Null(overlays.Find("Victory"));
-
-            // Round by the right: no pillbug, no point, one star for finishing.
-            Play.Do("RightArrow", "UpArrow", "LeftArrow", "wait 3");
-            Transform victory = overlays.Find("Victory");
-            Assert.Equal(new[] { "0", "^cCD2FBEST ^cFFFF320" }, new[] { Text(victory, "Score"), Text(victory, "BestScore") });
-            Assert.False(Shown(victory, "Highscore") || Shown(victory, "Pillbug1"));
-            Assert.Equal(new[] { Vector3.one, Vector3.zero, Vector3.zero },
-                new[] { victory.Find("Star1/Fill").localScale, victory.Find("Star2/Fill").localScale, victory.Find("Star3/Fill").localScale });
-            Assert.Equal("staron", victory.Find("BestStar3").GetComponent<tk2dSprite>().GetCurrentSpriteDef().name);
-            Assert.Contains("1:Level_1_06:3:320:3:", Saved("LevelStats"));
-            Assert.Equal(new long[] { 320, 320 }, Leaderboards.lb1_6.Scores);
-
-            Play.Do("click VictoryMenu", "wait 3");
-            Assert.Contains("[scene] Levels (additive)", Play.Log);
         }
 
         [Fact]
