@@ -49,13 +49,7 @@ namespace Game.Tests
             Assert.Contains("Greed Is Good: Yes", GUI.Drawn);
             Assert.Null(Play.Find<MainController>());
 
-            string url = MainController.levelURL;
-            MainController.levelURL = "http://127.0.0.1:9/";   // no level server: the online list stays empty
-            try
-            {
-                Play.Do("gui Continue", "wait 10");
-            }
-            finally { MainController.levelURL = url; }
+            Play.WithoutLevelServer(() => Play.Do("gui Continue", "wait 10"));   // the online list stays empty
             Assert.True(SaveManager.reachedTitleScreen);
             Assert.Equal(999999, SaveManager.PlayerSlots[0].Coin);
             Assert.Equal(32, SaveManager.PlayerSlots[0].Crud.Count);

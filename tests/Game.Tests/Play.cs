@@ -50,6 +50,15 @@ namespace Game.Tests
             return dir;
         }
 
+        /// <summary>Runs the steps with the level address on a closed local port: no level server, no lookup off this machine.</summary>
+        internal static void WithoutLevelServer(Action steps)
+        {
+            string url = MainController.levelURL;
+            MainController.levelURL = "http://127.0.0.1:9/";
+            try { steps(); }
+            finally { MainController.levelURL = url; }
+        }
+
         internal static void Run(float seconds) { GameHost.Run(seconds); }
         internal static void Do(params string[] commands) { foreach (string c in commands) GameHost.Execute(c); }
 

@@ -16,21 +16,16 @@ namespace Game.Tests
         [Fact]
         public void TheEditorsPaletteScrollsWithTheMouseWheel()
         {
-            string url = MainController.levelURL;
-            MainController.levelURL = "http://127.0.0.1:9/";   // no level server: the online list stays empty
-            try
-            {
-                Play.Start(debugStart: true);
-                Play.Run(3);
-                Play.Do("gui Continue", "wait 12", "click EditorButton", "wait 3");
-                tk2dUIScrollableArea palette = Play.Find<EditorScroll>().GetComponent<tk2dUIScrollableArea>();
+            Play.Start(debugStart: true);
+            Play.Run(3);
+            Play.WithoutLevelServer(() => Play.Do("gui Continue", "wait 12"));
+            Play.Do("click EditorButton", "wait 3");
+            tk2dUIScrollableArea palette = Play.Find<EditorScroll>().GetComponent<tk2dUIScrollableArea>();
 
-                Play.Do("wheel -4");
-                Assert.Equal(0.2f, palette.Value, 4);
-                Play.Do("wheel 1");
-                Assert.Equal(0.15f, palette.Value, 4);
-            }
-            finally { MainController.levelURL = url; }
+            Play.Do("wheel -4");
+            Assert.Equal(0.2f, palette.Value, 4);
+            Play.Do("wheel 1");
+            Assert.Equal(0.15f, palette.Value, 4);
         }
 
         [Fact]
