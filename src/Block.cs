@@ -618,8 +618,7 @@ public class Block : MonoBehaviour {
 			
 			if (preCollider != null) { preCollider.size = new Vector3(preCollider.size.x, preCollider.size.y*0.9f, preCollider.size.z); }
 			
-			// This pause wait does not check for a null player, unlike the one at the top.
-			while (levelLoader.player.GetComponent<Player>().gamePaused) {
+			while (levelLoader.player != null && levelLoader.player.GetComponent<Player>().gamePaused) {
 				yield return null;
 			}
 			
@@ -737,8 +736,8 @@ public class Block : MonoBehaviour {
 		allHits = Physics.RaycastAll(source+offset*distanceToLook, dir, range);
 		foreach(RaycastHit ray in allHits) {
 			// Hits on the block itself or on its own children (spikes, shadows, triggers) are
-			// skipped. A hit collider with no parent would fail on .parent.
-			if (ray.collider.gameObject != this.gameObject && ray.collider.transform.parent.gameObject != this.gameObject) {
+			// skipped; a collider at the scene root has no parent to compare.
+			if (ray.collider.gameObject != this.gameObject && (ray.collider.transform.parent == null || ray.collider.transform.parent.gameObject != this.gameObject)) {
 
 				// Coins in the path are collected with a particle effect and never block the move.
 				if (ray.collider.GetComponent<tk2dSprite>() && ray.collider.GetComponent<tk2dSprite>().GetCurrentSpriteDef().name == "Coin")

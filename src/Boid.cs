@@ -100,8 +100,8 @@ public class Boid : MonoBehaviour
 			}
 		}
 
-		// While breaching, a player on the worm's tile takes CalcDamage(6) every frame, so damage
-		// is limited only by hp and weaponData.
+		// While breaching, a player on the worm's tile is hit for the gas row's damage to enemies;
+		// HitFlash's invulnerability spaces the hits.
 		if (aiType == "Worm") {
 			if (isBreaching) {
 				Player current = levelLoader.player.GetComponent<Player> ();
@@ -110,7 +110,7 @@ public class Boid : MonoBehaviour
 				Vector2 playerTile = new Vector2 (playerX, playerY);
 				Vector2 wormTile = new Vector2 (this.x, this.y);
 				if (playerTile == wormTile)
-					CalcDamage (6);
+					current.HitFlash (LevelLoader.weaponData [6].damageEnemies);
 			}
 
 			//Close the worms if toxic slime exceeds Y of the tile

@@ -138,10 +138,9 @@ public class CuriousFacebook : MonoBehaviour
 	{
 		if(feedParams!=null)
 		{
-			// Both the link and the picture must be absolute URIs. The empty defaults make the Uri
-			// constructor throw.
-			Uri linkUri = new Uri(feedParams[0]);
-			Uri imageLinkUri = new Uri(feedParams[4]);
+			// The link and the picture must be absolute URIs; an empty one is left out of the share.
+			Uri linkUri = String.IsNullOrEmpty(feedParams[0]) ? null : new Uri(feedParams[0]);
+			Uri imageLinkUri = String.IsNullOrEmpty(feedParams[4]) ? null : new Uri(feedParams[4]);
 			FB.ShareLink(linkUri,feedParams[1],feedParams[3],imageLinkUri,LogCallback);
 		}
 	}	

@@ -32,6 +32,7 @@ public class FocusManager : MonoBehaviour {
             RemoveAllItems();
         } else {
             Destroy(gameObject);
+            return;
         }
         
         // Reads the saved remote orientation, 0 when none is stored.

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using UnityEngine.UI;
 
 public class LevelLoader : MonoBehaviour {
@@ -345,9 +346,9 @@ public class LevelLoader : MonoBehaviour {
 		int damageGrassPunch = 1;
 
 		if (SaveManager.PlayerSlots[SaveManager.CurrentSlot].LevelPunch >= 3) {
-			damageGrassPunch = 2;
-		} else if (SaveManager.PlayerSlots[SaveManager.CurrentSlot].LevelPunch >= 2) {
 			damageGrassPunch = 4;
+		} else if (SaveManager.PlayerSlots[SaveManager.CurrentSlot].LevelPunch >= 2) {
+			damageGrassPunch = 2;
 		}
 
 		WeaponData punch = new WeaponData ();
@@ -456,13 +457,13 @@ public class LevelLoader : MonoBehaviour {
 				startrolldirection = val.ToLower ();
 				break;
 			case "stinkstartspeed":
-				stinkstartspeed = float.Parse (val);
+				stinkstartspeed = float.Parse (val, CultureInfo.InvariantCulture);
 				break;
 			case "stinkrampspeed":
-				stinkrampspeed = float.Parse (val);
+				stinkrampspeed = float.Parse (val, CultureInfo.InvariantCulture);
 				break;
 			case "stinkmaxspeed":
-				stinkmaxspeed = float.Parse (val);
+				stinkmaxspeed = float.Parse (val, CultureInfo.InvariantCulture);
 				break;
 			case "stinkautostart":
 				stinkautostart = bool.Parse (val);
@@ -1125,8 +1126,8 @@ public class LevelLoader : MonoBehaviour {
 					tempSprite.SortingOrder = 4;
 
 					AutoScaleTexture temp3 = loadedObj.AddComponent<AutoScaleTexture> ();
-					temp3.baseScale.x = lineArr.Length > 3 ? float.Parse (lineArr [3]) : 1f;
-					temp3.baseScale.y = lineArr.Length > 4 ? float.Parse (lineArr [4]) : 1f;
+					temp3.baseScale.x = lineArr.Length > 3 ? float.Parse (lineArr [3], CultureInfo.InvariantCulture) : 1f;
+					temp3.baseScale.y = lineArr.Length > 4 ? float.Parse (lineArr [4], CultureInfo.InvariantCulture) : 1f;
 
 					// The sprite is scaled evenly so its larger half-extent becomes 6 units,
 					// keeping its aspect ratio.

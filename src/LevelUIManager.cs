@@ -207,7 +207,8 @@ public class LevelUIManager : MonoBehaviour {
 				child.Find("Unlock").GetComponent<tk2dSprite>().SetSprite("SimpleUnlockLevelGraphic");
 				child.Find("Unlock").Find("Text").GetComponent<Renderer>().enabled = false;
 				child.Find("Unlock").Find("Graphic").GetComponent<Renderer>().enabled = false;
-				child.GetComponent<Collider>().enabled = false;
+				// Only the next locked level (LatestLevel) can be tapped, to buy it.
+				child.GetComponent<Collider>().enabled = child.name == LatestLevel;
 				child.Find("UpState").GetComponent<tk2dSprite>().color = new Color(0.5f,0.5f,0.5f,1f);
 				child.Find("DownState").GetComponent<tk2dSprite>().color = new Color(0.5f,0.5f,0.5f,1f);
 				child.Find("Unlock").gameObject.SetActive(true);
@@ -309,9 +310,11 @@ public class LevelUIManager : MonoBehaviour {
 					tk2dUIItem item= newObject.GetComponent<tk2dUIItem>();
 					levelButtons.Add(item);
 					
+					// Every button takes presses, so the next locked level can be bought once its
+					// collider is on (updateLevel).
+					item.OnDownUIItem += HandleDown;
+					item.OnReleaseUIItem += HandleUp;
 					if(unlocked){
-						item.OnDownUIItem += HandleDown;
-						item.OnReleaseUIItem += HandleUp;
 						FocusManager.AddItem(item);
 						// A null or empty lastPlayedLevel matches every unlocked button; offline
 						// the last match wins, online the first.

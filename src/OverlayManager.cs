@@ -1316,6 +1316,7 @@ public class OverlayManager : MonoBehaviour {
 
     private void ShowFadeComplete(Holoville.HOTween.TweenEvent e) {
         MainController mainController = (MainController)GameObject.FindObjectOfType(typeof(MainController));
+        DoneAnimating();
        
         // quickload reaches the callback boxed; ToString restores the scene name, and "" means no
         // load.

@@ -995,28 +995,28 @@ public class Player: UnityEngine.MonoBehaviour
         {
             if (Direction == 1)
             {
-                if (levelLoader.tileMap[x, y + 1].objectLayer == 65)
+                if (y + 1 < levelLoader.mapHeight && levelLoader.tileMap[x, y + 1].objectLayer == 65)
                 {
                     isConveyoring = false;
                 }
             }
             else if (Direction == 2)
             {
-                if (levelLoader.tileMap[x + 1, y].objectLayer == 65)
+                if (x + 1 < levelLoader.mapWidth && levelLoader.tileMap[x + 1, y].objectLayer == 65)
                 {
                     isConveyoring = false;
                 }
             }
             else if (Direction == 3)
             {
-                if (levelLoader.tileMap[x, y - 1].objectLayer == 65)
+                if (y - 1 >= 0 && levelLoader.tileMap[x, y - 1].objectLayer == 65)
                 {
                     isConveyoring = false;
                 }
             }
             else if (Direction == 4)
             {
-                if (levelLoader.tileMap[x - 1, y].objectLayer == 65)
+                if (x - 1 >= 0 && levelLoader.tileMap[x - 1, y].objectLayer == 65)
                 {
                     isConveyoring = false;
                 }
@@ -4298,19 +4298,19 @@ public class Player: UnityEngine.MonoBehaviour
             {
                 cantPause = true;
             }
-            else if (levelLoader.tileMap[x + 1, y].objectLayer == 51 || levelLoader.tileMap[x + 1, y].objectLayer == 65)
+            else if (x + 1 < levelLoader.mapWidth && (levelLoader.tileMap[x + 1, y].objectLayer == 51 || levelLoader.tileMap[x + 1, y].objectLayer == 65))
             {
                 cantPause = true;
             }
-            else if (levelLoader.tileMap[x - 1, y].objectLayer == 51 || levelLoader.tileMap[x - 1, y].objectLayer == 65)
+            else if (x - 1 >= 0 && (levelLoader.tileMap[x - 1, y].objectLayer == 51 || levelLoader.tileMap[x - 1, y].objectLayer == 65))
             {
                 cantPause = true;
             }
-            else if (levelLoader.tileMap[x, y + 1].objectLayer == 51 || levelLoader.tileMap[x, y + 1].objectLayer == 65)
+            else if (y + 1 < levelLoader.mapHeight && (levelLoader.tileMap[x, y + 1].objectLayer == 51 || levelLoader.tileMap[x, y + 1].objectLayer == 65))
             {
                 cantPause = true;
             }
-            else if (levelLoader.tileMap[x, y - 1].objectLayer == 51 || levelLoader.tileMap[x, y - 1].objectLayer == 65)
+            else if (y - 1 >= 0 && (levelLoader.tileMap[x, y - 1].objectLayer == 51 || levelLoader.tileMap[x, y - 1].objectLayer == 65))
             {
                 cantPause = true;
             }

@@ -263,7 +263,7 @@ public class Projectile_Barf : MonoBehaviour
     {
         // Casts along +z from the blob, through the deep collider space. Several hits in one cast
         // each call KillProjectile. Destroy is deferred to the end of the frame, so all of them
-        // still get damaged.
+        // still get damaged; the impact effect is left to CheckDamage's own KillProjectile.
         foreach (RaycastHit m in Physics.RaycastAll(transform.position, Vector3.forward * 64))
         {
             GameObject g = m.collider.gameObject;
@@ -271,20 +271,20 @@ public class Projectile_Barf : MonoBehaviour
             if (m.collider.name == "Stenchling" || m.collider.name == "Slug")
             {
                 g.GetComponent<Boid>().CalcDamage(3, 0);
-                KillProjectile(true);
+                KillProjectile(false);
             }
 
             // Worms only take damage while they are breaching.
             if (m.collider.name == "Worm" && g.GetComponent<Boid>().isBreaching)
             {
                 g.GetComponent<Boid>().CalcDamage(3, 0);
-                KillProjectile(true);
+                KillProjectile(false);
             }
 
             if (m.collider.name == "Hank")
             {
                 g.GetComponent<Hank>().UpdateHealth(3);
-                KillProjectile(true);
+                KillProjectile(false);
             }
 
             // Any collider whose name contains "Tile" counts, but only those with a Block take
@@ -294,7 +294,7 @@ public class Projectile_Barf : MonoBehaviour
                 if (g.GetComponent<Block>())
                 {
                     g.GetComponent<Block>().CalcDamage(3);
-                    KillProjectile(true);
+                    KillProjectile(false);
                 }
             }
         }

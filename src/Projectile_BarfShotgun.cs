@@ -26,6 +26,8 @@ public class Projectile_BarfShotgun : MonoBehaviour
     Vector3 fakeEndPos;
     LevelLoader levelLoader;
     tk2dSprite sprite;
+    // Set once the blob is killed; Destroy waits for the frame's end.
+    bool killed = false;
 
     public Projectile_BarfShotgun()
     {
@@ -131,6 +133,12 @@ public class Projectile_BarfShotgun : MonoBehaviour
 
             fake.transform.localPosition = Vector3.Lerp(fakeStartPos, fakeEndPos, t);
             yield return null;
+
+            // The fake waits out a pause, as the real mover does between its steps.
+            while (levelLoader.player.GetComponent<Player>().gamePaused)
+            {
+                yield return null;
+            }
         }
     }
 
@@ -563,6 +571,7 @@ public class Projectile_BarfShotgun : MonoBehaviour
 
     void KillProjectile(bool particle = true)
     {
+        killed = true;
         if (particle)
         {
             GameObject obj = (GameObject)Instantiate(levelLoader.particles[4]);
@@ -581,6 +590,10 @@ public class Projectile_BarfShotgun : MonoBehaviour
     /// </summary>
     void TriggerCheck(Collider collide)
     {
+        if (killed)
+        {
+            return;
+        }
         string name = collide.name;
 
         if (name == "Stenchling" || name == "Slug")

@@ -120,8 +120,9 @@ public class Projectile_Laser : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts at i = 1, so the player's own tile is skipped and only range - 1 tiles are damaged.
-    /// The beam is not stopped by blocks; every block in line takes 2 damage.
+    /// Starts at i = 1, so the player's own tile is skipped and the range tiles that the beam's
+    /// segments cover are damaged. The beam is not stopped by blocks; every block in line takes 2
+    /// damage.
     /// </summary>
     int CheckPotential(int Direction)
     {
@@ -130,7 +131,7 @@ public class Projectile_Laser : MonoBehaviour
 
         if (Direction == 1)
         {
-            for (int i = 1; i < range; i++)
+            for (int i = 1; i <= range; i++)
             {
                 if (y + i < levelLoader.mapHeight)
                 {
@@ -155,7 +156,7 @@ public class Projectile_Laser : MonoBehaviour
         }
         else if (Direction == 2)
         {
-            for (int i = 1; i < range; i++)
+            for (int i = 1; i <= range; i++)
             {
                 if (x + i < levelLoader.mapWidth)
                 {
@@ -180,7 +181,7 @@ public class Projectile_Laser : MonoBehaviour
         }
         else if (Direction == 3)
         {
-            for (int i = 1; i < range; i++)
+            for (int i = 1; i <= range; i++)
             {
                 if (y - i >= 0)
                 {
@@ -205,7 +206,7 @@ public class Projectile_Laser : MonoBehaviour
         }
         else if (Direction == 4)
         {
-            for (int i = 1; i < range; i++)
+            for (int i = 1; i <= range; i++)
             {
                 if (x - i >= 0)
                 {

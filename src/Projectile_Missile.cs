@@ -30,6 +30,8 @@ public class Projectile_Missile : MonoBehaviour
    private LevelLoader levelLoader;
    //Access to the projectile's tk2dSprite
    private tk2dSprite sprite;
+   //Set once the missile is killed; Destroy waits for the frame's end
+   private bool killed = false;
 
    //Called from the player, provides the needed parameters
    //to make the start the projectile movement
@@ -444,6 +446,7 @@ public class Projectile_Missile : MonoBehaviour
    //Kill off the projectile
    private void KillProjectile(bool particle = true)
    {
+      killed = true;
       //Camera shake
       levelLoader.StartCoroutine(levelLoader.CameraShake(25, 1f));
       
@@ -470,11 +473,15 @@ public class Projectile_Missile : MonoBehaviour
    }
    
    /// <summary>
-   /// Matches targets by GameObject name, so renaming enemies or tiles breaks these hits. Several
-   /// branches can call BlowMissile on one contact if the name matches more than one test.
+   /// Matches targets by GameObject name, so renaming enemies or tiles breaks these hits. Only the
+   /// first contact counts: a killed missile ignores the rest until it is destroyed.
    /// </summary>
    private void TriggerCheck (Collider collide)
    {
+      if (killed)
+      {
+         return;
+      }
       string triggeredObject = collide.name;
       if(triggeredObject == "Stenchling" || triggeredObject == "Slug")
       {

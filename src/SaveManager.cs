@@ -298,11 +298,10 @@ public class SaveManager : MonoBehaviour
 			// level turns out to be locked.
 			challengeAvailable = false;
 			string newLevel = "Level_" + challengeWorld + "_" + challengelevel;
-			// A level that is not in LevelStats gives an empty string. An entry with fewer than
-			// six ':' parts fails at levelInfo[5].
+			// A level that is not in LevelStats gives an empty string, and one part: no challenge.
 			string[] levelInfo = FindFullLevelName(newLevel).Split(new char[] {':'});
 			bool canContinue = false;
-			if (int.Parse(levelInfo[5]) == 1)
+			if (levelInfo.Length > 5 && int.Parse(levelInfo[5]) == 1)
 			{
 				canContinue = true;
 			}
@@ -858,8 +857,8 @@ public class SaveManager : MonoBehaviour
 					
 					// This walks every ".txt\">" marker from the first to the last in the listing
 					// page. 'first' stops the very first pass from skipping ahead, so the first
-					// file is still read.
-					while (startFile < finalFile)
+					// file is still read, even when it is the only one.
+					while (startFile < finalFile || (!first && startFile != -1))
 					{
 						if (first)
 						{
@@ -878,7 +877,7 @@ public class SaveManager : MonoBehaviour
 						string[] txtName = txt.Split(new char[] {".txt"[0]});
 						string realName = txtName[0].Replace(" ", string.Empty);
 						
-						if (txtName[0] == "masterlevelconfig") { continue; }
+						if (txtName[0] == "masterlevelconfig") { first = true; continue; }
 						
 						// The first file found in each world is created with field 5 set to 1, so
 						// each world opens with one playable level.
@@ -1201,11 +1200,11 @@ public class SaveManager : MonoBehaviour
 				tempPillbugs = savePillbugs;
 				tempStars = saveStars;
 				
-				// Every entry whose text contains the level name is rewritten, not only the first
-				// one found.
+				// Every entry whose name field is the level's name is rewritten, not only the first
+				// one found; a longer name that contains it (Level_1_10 for Level_1_1) is not.
 				for (int i = 0, j = levelStats.Count; i < j; i++)
 				{
-					if (levelStats[i].IndexOf(mainController.levelName) != -1)
+					if (levelStats[i].Split(new char[] { ':' })[1] == mainController.levelName)
 					{
 						PlayerSlot playerSlot = PlayerSlots[CurrentSlot];						
 						string[] result2 = playerSlot.LevelStats[i].Split(new char[] { ':' });

@@ -72,7 +72,7 @@ public class Scoring : MonoBehaviour
          GUI.skin.label.alignment = TextAnchor.UpperRight;
 
          // requiredScore of 0 means not yet computed, so the star stays off.
-         if((currentScore >= requiredScore && requiredScore != 0) || (highscore >= requiredScore && highscore != 0))
+         if((currentScore >= requiredScore && requiredScore != 0) || (highscore >= requiredScore && requiredScore != 0))
          {   
             GUI.Label(new Rect(563, 100, 200, 25), "[*] " + System.String.Format("{0:N0}", currentScore));
          }

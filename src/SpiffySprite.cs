@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Xml;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Wraps one library item in a child object named "sprite", holding either a static skew sprite or
@@ -188,9 +189,9 @@ public class SpiffySprite : MonoBehaviour {
 	/// </summary>
 	public void RenderAppearance(bool onlyTweenedProperties) {
 		bool meshNeedsRebuild = false;
-		// Stays false when visibility is skipped, so a tweened-only call on an item that does not
-		// tween "visible" applies nothing else.
-		bool spriteIsVisible = false;
+		// Starts from the renderer's current state, so a tweened-only call on an item that does
+		// not tween "visible" still applies its other properties while the sprite shows.
+		bool spriteIsVisible = (bool)_sprite ? _sprite.GetComponent<Renderer>().enabled : (bool)_animatedSprite && _animatedSprite.GetComponent<Renderer>().enabled;
 
 		if(_libraryItem.tweenedProperties.Contains("visible") || !onlyTweenedProperties) {
 			if((bool)_sprite) {
@@ -343,7 +344,7 @@ public class SpiffySpriteAppearance {
 	/// <summary>
 	/// Attributes are read from defaultAppearance first and then from config, so config wins and
 	/// anything missing falls back to the default and then to the field initializer. float.Parse
-	/// throws on bad text and uses the current culture.
+	/// throws on bad text and reads the XML's numbers in the invariant culture.
 	/// </summary>
 	public void Init(XmlNode config, List<string> tweenedProperties, SpiffySpriteAppearance defaultAppearance) {
 		xmlNode = config;
@@ -357,39 +358,39 @@ public class SpiffySpriteAppearance {
 			}
 
 			if(defaultAppearance.xmlNode.Attributes["rotation"] != null) {
-				rotation = -float.Parse(defaultAppearance.xmlNode.Attributes["rotation"].Value);
+				rotation = -float.Parse(defaultAppearance.xmlNode.Attributes["rotation"].Value, CultureInfo.InvariantCulture);
 			}
 
 			if(defaultAppearance.xmlNode.Attributes["x"] != null) {
-				x = float.Parse(defaultAppearance.xmlNode.Attributes["x"].Value);
+				x = float.Parse(defaultAppearance.xmlNode.Attributes["x"].Value, CultureInfo.InvariantCulture);
 			}
 
 			if(defaultAppearance.xmlNode.Attributes["y"] != null) {
-				y = -float.Parse(defaultAppearance.xmlNode.Attributes["y"].Value);
+				y = -float.Parse(defaultAppearance.xmlNode.Attributes["y"].Value, CultureInfo.InvariantCulture);
 			}
 
 			if(defaultAppearance.xmlNode.Attributes["z"] != null) {
-				z = float.Parse(defaultAppearance.xmlNode.Attributes["z"].Value);
+				z = float.Parse(defaultAppearance.xmlNode.Attributes["z"].Value, CultureInfo.InvariantCulture);
 			}
 
 			if(defaultAppearance.xmlNode.Attributes["scaleX"] != null) {
-				scaleX = float.Parse(defaultAppearance.xmlNode.Attributes["scaleX"].Value);
+				scaleX = float.Parse(defaultAppearance.xmlNode.Attributes["scaleX"].Value, CultureInfo.InvariantCulture);
 			}
 
 			if(defaultAppearance.xmlNode.Attributes["scaleY"] != null) {
-				scaleY = float.Parse(defaultAppearance.xmlNode.Attributes["scaleY"].Value);
+				scaleY = float.Parse(defaultAppearance.xmlNode.Attributes["scaleY"].Value, CultureInfo.InvariantCulture);
 			}
 
 			if(defaultAppearance.xmlNode.Attributes["alpha"] != null) {
-				alpha = float.Parse(defaultAppearance.xmlNode.Attributes["alpha"].Value);
+				alpha = float.Parse(defaultAppearance.xmlNode.Attributes["alpha"].Value, CultureInfo.InvariantCulture);
 			}
 
 			if(defaultAppearance.xmlNode.Attributes["skewX"] != null) {
-				skewX = float.Parse(defaultAppearance.xmlNode.Attributes["skewX"].Value);
+				skewX = float.Parse(defaultAppearance.xmlNode.Attributes["skewX"].Value, CultureInfo.InvariantCulture);
 			}
 
 			if(defaultAppearance.xmlNode.Attributes["skewY"] != null) {
-				skewY = -float.Parse(defaultAppearance.xmlNode.Attributes["skewY"].Value);
+				skewY = -float.Parse(defaultAppearance.xmlNode.Attributes["skewY"].Value, CultureInfo.InvariantCulture);
 			}
 
 			if(defaultAppearance.xmlNode.Attributes["visible"] != null) {
@@ -423,39 +424,39 @@ public class SpiffySpriteAppearance {
 		}
 
 		if(xmlNode.Attributes["rotation"] != null) {
-			rotation = -float.Parse(xmlNode.Attributes["rotation"].Value);
+			rotation = -float.Parse(xmlNode.Attributes["rotation"].Value, CultureInfo.InvariantCulture);
 		}
 
 		if(xmlNode.Attributes["x"] != null) {
-			x = float.Parse(xmlNode.Attributes["x"].Value);
+			x = float.Parse(xmlNode.Attributes["x"].Value, CultureInfo.InvariantCulture);
 		}
 
 		if(xmlNode.Attributes["y"] != null) {
-			y = -float.Parse(xmlNode.Attributes["y"].Value);
+			y = -float.Parse(xmlNode.Attributes["y"].Value, CultureInfo.InvariantCulture);
 		}
 
 		if(xmlNode.Attributes["z"] != null) {
-			z = float.Parse(xmlNode.Attributes["z"].Value);
+			z = float.Parse(xmlNode.Attributes["z"].Value, CultureInfo.InvariantCulture);
 		}
 
 		if(xmlNode.Attributes["scaleX"] != null) {
-			scaleX = float.Parse(xmlNode.Attributes["scaleX"].Value);
+			scaleX = float.Parse(xmlNode.Attributes["scaleX"].Value, CultureInfo.InvariantCulture);
 		}
 
 		if(xmlNode.Attributes["scaleY"] != null) {
-			scaleY = float.Parse(xmlNode.Attributes["scaleY"].Value);
+			scaleY = float.Parse(xmlNode.Attributes["scaleY"].Value, CultureInfo.InvariantCulture);
 		}
 
 		if(xmlNode.Attributes["alpha"] != null) {
-			alpha = float.Parse(xmlNode.Attributes["alpha"].Value);
+			alpha = float.Parse(xmlNode.Attributes["alpha"].Value, CultureInfo.InvariantCulture);
 		}
 
 		if(xmlNode.Attributes["skewX"] != null) {
-			skewX = float.Parse(xmlNode.Attributes["skewX"].Value);
+			skewX = float.Parse(xmlNode.Attributes["skewX"].Value, CultureInfo.InvariantCulture);
 		}
 
 		if(xmlNode.Attributes["skewY"] != null) {
-			skewY = -float.Parse(xmlNode.Attributes["skewY"].Value);
+			skewY = -float.Parse(xmlNode.Attributes["skewY"].Value, CultureInfo.InvariantCulture);
 		}
 
 		if(xmlNode.Attributes["visible"] != null) {

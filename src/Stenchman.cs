@@ -68,6 +68,11 @@ public class Stenchman : MonoBehaviour
       
       // Waits for the fire animation before spawning the ball.
       yield return new WaitForSeconds(0.5f);
+      // An enemy killed during the wait fires nothing.
+      if(!fireEnabled)
+      {
+         yield break;
+      }
       GameObject temp;
       temp = Instantiate(SnotballPrefab) as GameObject;
       temp.name = "Snotball";

@@ -366,6 +366,7 @@ public class TitleUIManager : MonoBehaviour
         break;
       case "ControlsButton":
           MenuOpen = false;
+          CloseMenu();
         break;
       case "SignInOutButton":
         // The button toggles on the current sign-in state. UpdateSignInOutButton swaps its sprites

@@ -10,6 +10,7 @@ public class Weapon_MegaBomb : MonoBehaviour {
 	
 	LevelLoader levelLoader;	// Reference to our main script.
 	float bombTimer = 0f;
+	bool exploded = false;	// Set by the first detonation; Destroy waits for the frame's end.
 	tk2dSprite sprite;
 
 	// Use this for initialization
@@ -50,9 +51,10 @@ public class Weapon_MegaBomb : MonoBehaviour {
 
 	void CheckBomb () {
 		// Check hitting the bomb.
-		if (this == null) {
+		if (this == null || exploded) {
 			return;
 		}
+		exploded = true;
 		GameObject particleBomb = Instantiate<GameObject>(levelLoader.particles[14]);
 		particleBomb.transform.position = new Vector3(this.transform.position.x,this.transform.position.y,this.transform.position.z - 1f);
 		
@@ -206,6 +208,9 @@ public class Weapon_MegaBomb : MonoBehaviour {
 	}
 
 	void TriggerCheck (Collider collide) {
+		if (exploded) {
+			return;
+		}
 		string colliderName = collide.name;
 		if (colliderName.IndexOf("Tile") != -1) {
 			Block col = collide.GetComponent<Block>();

@@ -73,7 +73,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PickAWorldThenALevel_LockedLevelsDoNothing_BackLeadsToWorlds()
+        public void PickAWorldThenALevel_TheNextLockedOneIsBought_OthersDoNothing_BackLeadsToWorlds()
         {
             ToWorlds();
             Play.Do("Return", "wait 3");
@@ -83,11 +83,11 @@ namespace Game.Tests
 
             Transform[] buttons = Obj("LevelAnchor").transform.Cast<Transform>().ToArray();
             Assert.Equal(Resources.LoadAll("Levels/World 1").Length, buttons.Length);
-            Transform first = buttons[0], second = buttons[1], ninth = buttons[8];
+            Transform first = buttons[0], second = buttons[1], third = buttons[2], ninth = buttons[8];
             Assert.Equal("Level_1_01", first.name);
             Assert.True(first.GetComponent<Collider>().enabled);
             Assert.Equal("lstar", Sprite("Level_1_01/Star1"));
-            Assert.False(second.GetComponent<Collider>().enabled);
+            Assert.False(third.GetComponent<Collider>().enabled);
             Assert.True(second.Find("Unlock").gameObject.activeSelf);
             Assert.Equal(1536 - 400, ninth.localPosition.x);
             Assert.Equal("Level_1_01", FocusManager.GetFocusItem().name);
@@ -95,8 +95,14 @@ namespace Game.Tests
             Play.Do("swipe left");
             Assert.Equal("pageLightOn", Sprite("MainAnchor/Light-1"));
             Assert.Equal("pageLightOff", Sprite("MainAnchor/Light-0"));
-            second.GetComponent<tk2dUIItem>().SimulateClick();
-            Play.Run(3);
+            Play.Do("click Level_1_03", "wait 3");
+            Assert.DoesNotContain("[scene] Game (additive)", Play.Log);
+
+            // The next locked level is bought for world 1's price, and the one after it is next.
+            Play.Do("swipe right", "click Level_1_02");
+            Assert.Equal(200 - OverlayManager.LevelWorldCosts[0], SaveManager.PlayerSlots[SaveManager.CurrentSlot].Coin);
+            Assert.Equal("1", SaveManager.FindFullLevelName("Level_1_02").Split(':')[5]);
+            Assert.True(third.GetComponent<Collider>().enabled);
             Assert.DoesNotContain("[scene] Game (additive)", Play.Log);
 
             Play.Do("Escape", "wait 3");
