@@ -12,7 +12,7 @@ namespace Game.Tests
     {
         static LevelLoader loader;
 
-        static LevelLoader Enter(string level) { return loader = Play.EnterLevel(level); }
+        static LevelLoader Enter(string level, System.Action withSave = null) { return loader = Play.EnterLevel(level, withSave); }
 
         static int Layer(int x, int y) { return loader.tileMap[x, y].objectLayer; }
         static int Hp(int x, int y) { return loader.tileMap[x, y].objectSprite.GetComponent<Block>().hp; }
@@ -99,6 +99,16 @@ namespace Game.Tests
             Assert.Equal(new[] { 0, 0 }, new[] { Layer(6, 19), Layer(5, 18) });
             Assert.Equal("shopBomb x0", Tab("Bomb"));
             NoExceptions();
+        }
+
+        [Fact]
+        public void G3_EachPunchUpgradeHitsHarder_TheThirdBreaksGrassInOnePunch()
+        {
+            Enter("Level_1_03", () => SaveManager.Save(SaveManager.CurrentSlot, "LevelPunch", 2));
+            Assert.Equal(2, LevelLoader.weaponData[0].damageDirt);
+            Enter("Level_1_03", () => SaveManager.Save(SaveManager.CurrentSlot, "LevelPunch", 3));
+            Play.Do("UpArrow", "Return");
+            Assert.Equal(0, Layer(1, 2));
         }
 
         [Fact]
@@ -199,7 +209,7 @@ namespace Game.Tests
             Assert.True(phil.playerHP < hp && phil.playerHP > hp - 10);
 
             // Between breaches the worm is a wormhole to its partner; the laser kills the breaching worm
-            // and its partner with it (or the partner dies breaching under the player).
+            // and its partner with it.
             RunUntil(() => worm.isBreaching, 5);
             RunUntil(() => !worm.isBreaching, 2);
             Play.Do("RightArrow", "wait 2");
@@ -213,6 +223,21 @@ namespace Game.Tests
             Assert.True(worm.GetComponent<Collider>() == null && partner.GetComponent<Collider>() == null);
             Assert.Equal(5, slot.AchieveWorm);
             NoExceptions();
+        }
+
+        [Fact]
+        public void G5_AWormBreachingUnderThePlayerHitsThePlayerAndLives()
+        {
+            Enter("Level_1_01");
+            Player phil = Player.instance;
+            Boid worm = loader.boids.First(b => b.name == "Worm");
+            Play.Do("RightArrow");
+            RunUntil(() => worm.isBreaching, 8);
+            phil.x = worm.x;
+            phil.y = worm.y;
+            Play.Run(2 / 60f);
+            Assert.Equal(phil.playerHPMax - LevelLoader.weaponData[6].damageEnemies, phil.playerHP);
+            Assert.True(worm.GetComponent<Collider>() != null);
         }
 
         /// <summary>

@@ -60,6 +60,57 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void G1_ReadsTheLevelAndThePlayersPosesAlikeWhereTheDecimalSeparatorIsAComma()
+        {
+            Play.ToTitle();
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                MainController main = Play.Find<MainController>();
+                main.levelName = "Level_1_01";
+                main.FadeOutToScene("Game");
+                Play.Run(5);
+                Assert.Equal(0.2f, Play.Find<LevelLoader>().stinkstartspeed);
+                Assert.Equal(0.3f, Player.instance.GetComponentsInChildren<SpiffySprite>(true).Single(p => p.name == "FootL").transform.localPosition.z, 3);
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture; }
+        }
+
+        /// <summary>A level tried from the editor: its text in StreamingAssets/Levels/World 1.</summary>
+        static LevelLoader EnterFromTheEditor(string name, string text)
+        {
+            Play.ToTitle();
+            string before = Application.streamingAssetsPath;
+            Application.streamingAssetsPath = Play.NewDataFolder();
+            try
+            {
+                System.IO.Directory.CreateDirectory(Application.streamingAssetsPath + "/Levels/World 1");
+                System.IO.File.WriteAllText(Application.streamingAssetsPath + "/Levels/World 1/" + name + ".txt", text);
+                MainController main = Play.Find<MainController>();
+                main.isEditor = true;
+                SaveManager.OnlineEnabled = true;
+                main.levelName = name;
+                main.worldIndex = 1;
+                main.FadeOutToScene("Game");
+                Play.Run(5);
+                return Play.Find<LevelLoader>();
+            }
+            finally { Application.streamingAssetsPath = before; }
+        }
+
+        [Fact]
+        public void G2_RollsAlongAMapEdgeThatIsOpen()
+        {
+            EnterFromTheEditor("Level_1_90", "[header]\nwidth=3\nheight=4\n\n[settings]\nskipped\nstinkautostart=false\ntutorials=none\n\n" +
+                "[layer]\ntype=object\ndata=\n0,0,51,\n0,54,54,\n0,54,54,\n50,54,54,\n");
+            Play.Do("UpArrow", "wait 1");
+            Assert.Equal("0,3", Cell);
+            Play.Do("RightArrow");
+            Assert.Equal("2,3", Cell);
+            Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+        }
+
+        [Fact]
         public void G2_RollsPushesRidesAConveyorAndTeleports()
         {
             LevelLoader loader = Enter("Level_1_01");

@@ -71,9 +71,10 @@ namespace Game.Tests
         }
 
         /// <summary>Boots to the title, then enters the level through MainController, as the level menu does.</summary>
-        internal static LevelLoader EnterLevel(string level)
+        internal static LevelLoader EnterLevel(string level, Action withSave = null)
         {
             ToTitle();
+            withSave?.Invoke();
             MainController main = Find<MainController>();
             main.levelName = level;
             main.worldIndex = int.Parse(level.Split('_')[1]);

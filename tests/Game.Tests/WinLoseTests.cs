@@ -9,9 +9,9 @@ namespace Game.Tests
     public class WinLoseTests
     {
         /// <summary>Enters the level on a new game (200 coins); the overlays' anchor.</summary>
-        static Transform Enter(string level)
+        static Transform Enter(string level, System.Action withSave = null)
         {
-            Play.EnterLevel(level);
+            Play.EnterLevel(level, withSave);
             return Play.Find<OverlayManager>().centerAnchor.transform;
         }
 
@@ -91,7 +91,12 @@ namespace Game.Tests
         [Fact]
         public void G8_TheExitWinsThreeStars_BanksTheCoins_SavesTheStats_UnlocksTheNext_SubmitsThreeBoards_APoorerWinKeepsTheBest()
         {
-            Transform overlays = Enter("Level_1_06");
+            // The save also holds a level whose name begins with this one's (as Level_1_10 with Level_1_1).
+            Transform overlays = Enter("Level_1_06", () =>
+            {
+                PlayerSlot slot = SaveManager.PlayerSlots[SaveManager.CurrentSlot];
+                slot.LevelStats = new System.Collections.Generic.List<string>(slot.LevelStats) { "1:Level_1_060:0:0:0:0" };
+            });
             Play.Do("UpArrow", "wait 3");
 
             Transform victory = overlays.Find("Victory");
@@ -107,6 +112,7 @@ namespace Game.Tests
             Assert.Equal(new[] { 202, 202 }, new[] { Coins, int.Parse(Saved("Coin")) });
             Assert.Contains("1:Level_1_06:3:320:3:", Saved("LevelStats"));
             Assert.Contains("1:Level_1_07:0:0:0:1", Saved("LevelStats"));
+            Assert.Contains("1:Level_1_060:0:0:0:0", Saved("LevelStats"));
             Assert.Equal(new long[] { 320 }, Leaderboards.lb1_6.Scores);
             Assert.Equal(new long[] { 320 }, Leaderboards.lb1.Scores);
             Assert.Equal(new long[] { 320 }, Leaderboards.lbtotalscores.Scores);
@@ -161,6 +167,13 @@ namespace Game.Tests
             Play.Do("click CloseCrud", "wait 2");
             Assert.True(Shown(overlays.Find("Victory"), "Crud"));
             Assert.Contains("crudApple_fill", Saved("Crud"));
+
+            // A share with the link alone, leaving the picture out, still gets its answer.
+            bool answered = false;
+            CuriousFacebook.OnFacebookFeedSuccessCallback = () => answered = true;
+            CuriousFacebook.instance.FacebookFeed("http://www.game-studio.example/ptp", "Found it");
+            Play.Run(1);
+            Assert.True(answered);
             Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
         }
     }
