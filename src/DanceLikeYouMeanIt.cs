@@ -7,7 +7,7 @@ public class DanceLikeYouMeanIt : MonoBehaviour {
 	// Use this for initialization
 	void Start ()
 	{
-		animator = (tk2dSpriteAnimator) gameObject.transform.Find("Grey").GetComponent<tk2dSpriteAnimator>();
+		animator = gameObject.transform.Find("Grey").GetComponent<tk2dSpriteAnimator>();
 		// The upper bound is exclusive, so this picks "dance 1" to "dance 5".
 		int toDance = Random.Range(1,6);
 		animator.PlayFromFrame("dance "+toDance, 1);
