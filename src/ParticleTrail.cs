@@ -21,23 +21,23 @@ public class ParticleTrail : MonoBehaviour
 	private void Update ()
 	{
 		if (this.trails.Count > 0) {
-			var oneTrail = true;
+			var noStinkDamage = true;
 			for (var i = 0; i < this.trails.Count; i++) {
-				var thing = this.trails [i];
-				if (thing.duration > 0f) {
-					thing.duration -= Time.deltaTime;
+				var trail = this.trails [i];
+				if (trail.duration > 0f) {
+					trail.duration -= Time.deltaTime;
 				}
 
-				if (thing.duration <= 0f) {
+				if (trail.duration <= 0f) {
 					this.trails.RemoveAt (i);
 					// Step back so the element that shifted into slot i after removal is not
 					// skipped.
 					i--;
 				} else {
 					var player = this.levelLoader.player.GetComponent<Player> ();
-					if (thing.x == player.x && thing.y == player.y) {
-						if (thing.type == "Stink" && !player.powerResist) {
-							oneTrail = false;
+					if (trail.x == player.x && trail.y == player.y) {
+						if (trail.type == "Stink" && !player.powerResist) {
+							noStinkDamage = false;
 							player.UpdateHealth (-0.1f, false, false, false);
 
 							if (!this.playerEnteredStink) {
@@ -45,20 +45,20 @@ public class ParticleTrail : MonoBehaviour
 								var options = new[] {"it_smells", "that_stinks", "cough_1", "uh_oh"};
 								SoundManager.PlaySound (options [UnityEngine.Random.Range (0, options.Length)], true, true, 0f);
 							}
-						} else if (thing.type == "Slime") {
+						} else if (trail.type == "Slime") {
 							player.moveSpeedCurr = player.moveSpeedSlime;
 						}
 					}
 
 					// TrailDuration is copied out and written back, so the decremented duration
 					// only persists through this assignment.
-					this.trails [i] = thing;
+					this.trails [i] = trail;
 				}
 			}
 
 			// Reset only when no stink damaged the player this frame, so the sound plays again on
 			// the next entry.
-			if (oneTrail) {
+			if (noStinkDamage) {
 				this.playerEnteredStink = false;
 			}
 		}
