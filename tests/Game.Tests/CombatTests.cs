@@ -37,7 +37,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G3_EachWeaponFiresWithTheAmmoDamageCooldownAndRangeOfTheTable()
+        public void EachWeaponFiresWithTheAmmoDamageCooldownAndRangeOfTheTable()
         {
             Enter("Level_1_03");
             WeaponData[] table = LevelLoader.weaponData;
@@ -102,7 +102,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G3_EachPunchUpgradeHitsHarder_TheThirdBreaksGrassInOnePunch()
+        public void EachPunchUpgradeHitsHarder_TheThirdBreaksGrassInOnePunch()
         {
             Enter("Level_1_03", () => SaveManager.Save(SaveManager.CurrentSlot, "LevelPunch", 2));
             Assert.Equal(2, LevelLoader.weaponData[0].damageDirt);
@@ -112,7 +112,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G4_BlocksCrackAndBreakOverWhatTheyHide_SpikesAndGatesHurt_ASwitchOpensItsGate()
+        public void BlocksCrackAndBreakOverWhatTheyHide_SpikesAndGatesHurt_ASwitchOpensItsGate()
         {
             Enter("Level_1_04");
             Player phil = Player.instance;
@@ -166,7 +166,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G5_EnemiesHurtAndLeaveTrails_AreKilledForPointsAndEachKillAddsToItsCounter()
+        public void EnemiesHurtAndLeaveTrails_AreKilledForPointsAndEachKillAddsToItsCounter()
         {
             Enter("Level_2_01");
             Player phil = Player.instance;
@@ -226,7 +226,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G5_AWormBreachingUnderThePlayerHitsThePlayerAndLives()
+        public void AWormBreachingUnderThePlayerHitsThePlayerAndLives()
         {
             Enter("Level_1_01");
             Player phil = Player.instance;
@@ -264,7 +264,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G5_HankFightsThreeStages_FiresVolleys_FleesOpeningHisGates_AndDies()
+        public void HankFightsThreeStages_FiresVolleys_FleesOpeningHisGates_AndDies()
         {
             Enter("Level_4_25");
             Hank hank = Play.Find<Hank>();
@@ -292,7 +292,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G6_PickUpsScoreAndFillTheHud_TheScoreCountsUpAndLightsTheStar()
+        public void PickUpsScoreAndFillTheHud_TheScoreCountsUpAndLightsTheStar()
         {
             Enter("Level_1_05");
             Player phil = Player.instance;

@@ -24,7 +24,7 @@ namespace Game.Tests
         static string Cell { get { return Player.instance.x + "," + Player.instance.y; } }
 
         [Fact]
-        public void G1_BuildsTheLevelFromItsText()
+        public void BuildsTheLevelFromItsText()
         {
             LevelLoader loader = Enter("Level_1_01");
 
@@ -60,7 +60,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G1_ReadsTheLevelAndThePlayersPosesAlikeWhereTheDecimalSeparatorIsAComma()
+        public void ReadsTheLevelAndThePlayersPosesAlikeWhereTheDecimalSeparatorIsAComma()
         {
             Play.ToTitle();
             System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
@@ -99,7 +99,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G2_RollsAlongAMapEdgeThatIsOpen()
+        public void RollsAlongAMapEdgeThatIsOpen()
         {
             EnterFromTheEditor("Level_1_90", "[header]\nwidth=3\nheight=4\n\n[settings]\nskipped\nstinkautostart=false\ntutorials=none\n\n" +
                 "[layer]\ntype=object\ndata=\n0,0,51,\n0,54,54,\n0,54,54,\n50,54,54,\n");
@@ -111,7 +111,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G2_RollsPushesRidesAConveyorAndTeleports()
+        public void RollsPushesRidesAConveyorAndTeleports()
         {
             LevelLoader loader = Enter("Level_1_01");
             Player phil = Player.instance;
@@ -180,7 +180,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G9_TutorialWaitsForItsControl_PauseResumesRestartsAndLeaves()
+        public void TutorialWaitsForItsControl_PauseResumesRestartsAndLeaves()
         {
             Enter("Level_1_01");
             Transform overlays = Play.Find<OverlayManager>().centerAnchor.transform;

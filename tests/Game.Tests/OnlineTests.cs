@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Online levels (B5): the level list and the level come over WWW from a listener serving Resources/Levels.</summary>
+    /// <summary>Online levels: the level list and the level come over WWW from a listener serving Resources/Levels.</summary>
     public class OnlineTests
     {
         [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The Worlds and Levels screens (W1-W3, L1-L2) and the save across a restart (S1).</summary>
+    /// <summary>The Worlds and Levels screens and the save across a restart.</summary>
     public class ProgressTests
     {
         /// <summary>Boots to the title, marks the intro as seen (the Intro scene's part) and plays on to Worlds.</summary>

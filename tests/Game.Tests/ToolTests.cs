@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The editor scenes (E1, E2) and the library pieces in src/ (P1-P3).</summary>
+    /// <summary>The editor scenes and the library pieces in src/.</summary>
     public class ToolTests
     {
         [Fact]

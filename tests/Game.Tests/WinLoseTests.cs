@@ -31,7 +31,7 @@ namespace Game.Tests
         static int Score { get { return Play.Find<Scoring>().currentScore; } }
 
         [Fact]
-        public void G7_TheStinkKills_ContinueForCoinsResumesWithTheScoreReset_RestartReloads_MenuLeaves()
+        public void TheStinkKills_ContinueForCoinsResumesWithTheScoreReset_RestartReloads_MenuLeaves()
         {
             Transform overlays = Enter("Level_1_07");
             Play.Do("RightArrow");
@@ -89,7 +89,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G8_TheExitWinsThreeStars_BanksTheCoins_SavesTheStats_UnlocksTheNext_SubmitsThreeBoards_APoorerWinKeepsTheBest()
+        public void TheExitWinsThreeStars_BanksTheCoins_SavesTheStats_UnlocksTheNext_SubmitsThreeBoards_APoorerWinKeepsTheBest()
         {
             // The save also holds a level whose name begins with this one's (as Level_1_10 with Level_1_1).
             Transform overlays = Enter("Level_1_06", () =>
@@ -136,7 +136,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G8_ACrudFoundPaysFifty_TheShareAHundredOnlyWhenFacebookSaysSuccess()
+        public void ACrudFoundPaysFifty_TheShareAHundredOnlyWhenFacebookSaysSuccess()
         {
             Transform overlays = Enter("Level_1_02");
             Play.Do("UpArrow", "RightArrow", "LeftArrow", "DownArrow", "RightArrow", "UpArrow", "wait 3");
