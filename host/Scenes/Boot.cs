@@ -56,7 +56,7 @@ namespace Host
         static void OverlayRig()
         {
             GameObject root = Build.Obj("Overlay Manager", null, 0, -1000000, 0);
-            root.layer = 9;
+            root.layer = GameAssets.UILayer;
             GameObject cam = Build.Camera("overlayCamera", root, "OverlayCamera");
             GameObject center = Build.Anchor(cam, "MiddleCenter");
             GameObject block = Build.Obj("InputBlock", center, 0, 0, -20);
@@ -70,7 +70,7 @@ namespace Host
             GameObject flycoin = Build.Sprite("FlyCoin", templates).gameObject;
             Build.Text("Text", flycoin).gameObject.SetActive(false);
             Build.Obj("Particle", flycoin).Add<ParticleSystem>().gameObject.SetActive(false);
-            foreach (Transform t in root.GetComponentsInChildren<Transform>(true)) t.gameObject.layer = 9;
+            foreach (Transform t in root.GetComponentsInChildren<Transform>(true)) t.gameObject.layer = GameAssets.UILayer;
 
             OverlayManager om = root.Add<OverlayManager>();
             om.centerAnchor = center;
