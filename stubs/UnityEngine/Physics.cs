@@ -127,8 +127,7 @@ namespace UnityEngine
                     var b = items[j];
                     if (!(a.c.isTrigger || b.c.isTrigger) || !(a.body || b.body)) continue;
                     if (a.c.gameObject == b.c.gameObject || ignoredLayers.Contains(LayerPair(a.c.gameObject.layer, b.c.gameObject.layer)) || !Overlap(a.b, b.b)) continue;
-                    var key = Key(a.c, b.c);
-                    now.Add(key);
+                    now.Add(Key(a.c, b.c));
                 }
             }
             var messages = new List<(Collider, Collider, string)>();
