@@ -22,8 +22,6 @@ public class CreditsUIManager : MonoBehaviour
 
     bool AutoScroll = true;
 
-    static Dictionary<string, int> pd;
-
     // Use this for initialization
     public void Start()
     {

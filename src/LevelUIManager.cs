@@ -58,8 +58,6 @@ public class LevelUIManager : MonoBehaviour {
 	private Vector3 previousMousePosition;
 	private Vector3 currentMousePosition;
 
-	private static Dictionary<string, int> pg;
-
 	public void Start(){
 		previousMousePosition = Input.mousePosition;
 		currentMousePosition = Input.mousePosition;

@@ -57,12 +57,6 @@ public class WorldUIManager : MonoBehaviour {
 	/// </summary>
 	float pageSpacing = 1536;  			// 256 * 8 * 0.75 (multiplier)
 
-	private static Dictionary<string, int> po;
-		
-	private static Dictionary<string, int> pp;
-		
-	private static Dictionary<string, int> pq;
-
 	// Use this for initialization
 	public void Start () {
 		// Must be sized before LoadWorld, which stores each page's play button by world index.
