@@ -112,7 +112,7 @@ public class SpiffySprite : MonoBehaviour {
 	/// </summary>
 	public void PlayAnimation() {
 		SpiffySpriteAppearance.AnimationMode m;
-		if((bool)_animatedSprite && appearance.visible == 1) {
+		if(_animatedSprite && appearance.visible == 1) {
 			m = animationOverrideMode;
 			if(m == SpiffySpriteAppearance.AnimationMode.None) {
 				m = appearance.animationMode;
@@ -152,7 +152,7 @@ public class SpiffySprite : MonoBehaviour {
 	}
 
 	public void GotoAnimationTime(float time) {
-		if((bool)_animatedSprite) {
+		if(_animatedSprite) {
 			// Turns seconds into a whole frame index, e.g. 0.5 s at 30 fps gives frame 15.
 			int frame = Mathf.FloorToInt(time / (1f / _spriteAnimationClip.fps));
 			_animatedSprite.SetFrame(frame);
@@ -160,21 +160,21 @@ public class SpiffySprite : MonoBehaviour {
 	}
 
 	public void SetTargetSkewPositions(SpiffySpriteAppearance targetAppearance) {
-		if((bool)_sprite) {
+		if(_sprite) {
 			_sprite.SetTargetSkewPositions(targetAppearance);
 		}
 
-		if((bool)_animatedSprite) {
+		if(_animatedSprite) {
 			_animatedSprite.SetTargetSkewPositions(targetAppearance);
 		}
 	}
 
 	public void SetCurrentSkewPositions(SpiffySpriteAppearance currentAppearance) {
-		if((bool)_sprite) {
+		if(_sprite) {
 			_sprite.SetCurrentSkewPositions(currentAppearance);
 		}
 
-		if((bool)_animatedSprite) {
+		if(_animatedSprite) {
 			_animatedSprite.SetCurrentSkewPositions(currentAppearance);
 		}
 	}
@@ -191,14 +191,14 @@ public class SpiffySprite : MonoBehaviour {
 		bool meshNeedsRebuild = false;
 		// Starts from the renderer's current state, so a tweened-only call on an item that does
 		// not tween "visible" still applies its other properties while the sprite shows.
-		bool spriteIsVisible = (bool)_sprite ? _sprite.GetComponent<Renderer>().enabled : (bool)_animatedSprite && _animatedSprite.GetComponent<Renderer>().enabled;
+		bool spriteIsVisible = _sprite ? _sprite.GetComponent<Renderer>().enabled : _animatedSprite && _animatedSprite.GetComponent<Renderer>().enabled;
 
 		if(_libraryItem.tweenedProperties.Contains("visible") || !onlyTweenedProperties) {
-			if((bool)_sprite) {
+			if(_sprite) {
 				_sprite.GetComponent<Renderer>().enabled = appearance.visible != 0 && appearance.alpha > visibleAlphaThreshold;
 				spriteIsVisible = _sprite.GetComponent<Renderer>().enabled;
 			}
-			else if((bool)_animatedSprite) {
+			else if(_animatedSprite) {
 				_animatedSprite.GetComponent<Renderer>().enabled = appearance.visible != 0 && appearance.alpha > visibleAlphaThreshold;
 				spriteIsVisible = _animatedSprite.GetComponent<Renderer>().enabled;
 			}
@@ -208,12 +208,12 @@ public class SpiffySprite : MonoBehaviour {
 		// again.
 		if(spriteIsVisible) {
 			if(_libraryItem.tweenedProperties.Contains("alpha") || !onlyTweenedProperties) {
-				if((bool)_sprite) {
+				if(_sprite) {
 					_sprite.color = new Color(_sprite.color.r, _sprite.color.g, _sprite.color.b, appearance.alpha);
 					_sprite.GetComponent<Renderer>().enabled = appearance.alpha > visibleAlphaThreshold;
 					spriteIsVisible = _sprite.GetComponent<Renderer>().enabled;
 				}
-				else if((bool)_animatedSprite) {
+				else if(_animatedSprite) {
 					_animatedSprite.color = new Color(_animatedSprite.color.r, _animatedSprite.color.g, _animatedSprite.color.b, appearance.alpha);
 					_animatedSprite.GetComponent<Renderer>().enabled = appearance.alpha > visibleAlphaThreshold;
 					spriteIsVisible = _animatedSprite.GetComponent<Renderer>().enabled;
@@ -232,7 +232,7 @@ public class SpiffySprite : MonoBehaviour {
 				Vector3 scaledPosition;
 				Vector3 localScale;
 
-				if((bool)_sprite) {
+				if(_sprite) {
 					// The child offset is scaled with the sprite so that it keeps its place
 					// relative to the pivot; e.g. an xOffset of 10 at scaleX 2 becomes 20.
 					scaledPosition = new Vector3(_libraryItem.xOffset * appearance.scaleX, _libraryItem.yOffset * appearance.scaleY, 0);
@@ -244,7 +244,7 @@ public class SpiffySprite : MonoBehaviour {
 						meshNeedsRebuild = true;
 					}
 				}
-				else if((bool)_animatedSprite) {
+				else if(_animatedSprite) {
 					scaledPosition = new Vector3(_libraryItem.xOffset * appearance.scaleX, _libraryItem.yOffset * appearance.scaleY, 0);
 					localScale = new Vector3(appearance.scaleX, appearance.scaleY, 1);
 
@@ -260,14 +260,14 @@ public class SpiffySprite : MonoBehaviour {
 				float skewX	= appearance.skewX;
 				float skewY	= appearance.skewY;
 
-				if((bool)_sprite) {
+				if(_sprite) {
 					if(!onlyTweenedProperties || _sprite.skewX != skewX || _sprite.skewY != skewY) {
 						_sprite.skewX = skewX;
 						_sprite.skewY = skewY;
 						meshNeedsRebuild = true;
 					}
 				}
-				else if((bool)_animatedSprite) {
+				else if(_animatedSprite) {
 					if(!onlyTweenedProperties || _animatedSprite.skewX != skewX || _animatedSprite.skewY != skewY) {
 						_animatedSprite.skewX = skewX;
 						_animatedSprite.skewY = skewY;
@@ -278,13 +278,13 @@ public class SpiffySprite : MonoBehaviour {
 
 			// The collider follows the renderer, so a hidden sprite neither collides nor blocks as
 			// a solid.
-			if((bool)_sprite) {
+			if(_sprite) {
 				if(_sprite.GetComponent<Collider>()) {
 					_sprite.GetComponent<Collider>().enabled = _sprite.GetComponent<Renderer>().enabled;
 					_sprite.GetComponent<Collider>().isTrigger = !_sprite.GetComponent<Renderer>().enabled;
 				}
 			}
-			else if((bool)_animatedSprite && _animatedSprite.GetComponent<Collider>()) {
+			else if(_animatedSprite && _animatedSprite.GetComponent<Collider>()) {
 				_animatedSprite.GetComponent<Collider>().enabled = _animatedSprite.GetComponent<Renderer>().enabled;
 				_animatedSprite.GetComponent<Collider>().isTrigger = !_animatedSprite.GetComponent<Renderer>().enabled;
 			}
@@ -293,13 +293,13 @@ public class SpiffySprite : MonoBehaviour {
 			// step.
 			if(meshNeedsRebuild) {
 				if(!onlyTweenedProperties || appearance.visible != 0) {
-					if((bool)_sprite) {
+					if(_sprite) {
 						_sprite.skewProgress = appearance.skewProgress;
 						_sprite.offsetX = _libraryItem.xOffset;
 						_sprite.offsetY = _libraryItem.yOffset;
 						_sprite.RebuildMesh();
 					}
-					else if((bool)_animatedSprite) {
+					else if(_animatedSprite) {
 						_animatedSprite.skewProgress = appearance.skewProgress;
 						_animatedSprite.offsetX = _libraryItem.xOffset;
 						_animatedSprite.offsetY = _libraryItem.yOffset;
