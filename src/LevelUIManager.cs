@@ -281,7 +281,7 @@ public class LevelUIManager : MonoBehaviour {
 						}
 						newObject.transform.localPosition = new Vector3(pageSpacing*3,0,-10);
 						
-						tk2dSpriteFromTexture tex = newObject.AddComponent<tk2dSpriteFromTexture>() as	tk2dSpriteFromTexture;
+						tk2dSpriteFromTexture tex = newObject.AddComponent<tk2dSpriteFromTexture>();
 						tex.texture = Resources.Load("Images/Boss_Icon") as Texture;
 						tex.spriteCollectionSize.pixelsPerMeter = 0.6f;
 						tex.ForceBuild();
@@ -291,7 +291,7 @@ public class LevelUIManager : MonoBehaviour {
 							newObject.AddComponent<BoxCollider>();
 							Destroy(newObject.GetComponent<tk2dUIUpDownButton>());
 							
-							tk2dUITweenItem tt = newObject.AddComponent<tk2dUITweenItem>() as tk2dUITweenItem;
+							tk2dUITweenItem tt = newObject.AddComponent<tk2dUITweenItem>();
 							tt.uiItem = newObject.GetComponent<tk2dUIItem>();
 							// Toggling enabled off and on makes the freshly added tween item run
 							// its enable logic after uiItem is assigned.
