@@ -2549,7 +2549,7 @@ public class Player: UnityEngine.MonoBehaviour
     /// </summary>
     private void EndFlash(Holoville.HOTween.TweenEvent e)
     {
-        var shock = (bool) ((object[]) e.parms)[0];
+        var shock = (bool) e.parms[0];
         if (shock)
         {
             foreach (var inner in GetComponentsInChildren<tk2dSkewSprite>(true))
@@ -3651,7 +3651,7 @@ public class Player: UnityEngine.MonoBehaviour
 
     private void CoinBurst(Holoville.HOTween.TweenEvent e)
     {
-        var animGameObject = ((object[]) e.parms)[0] as UnityEngine.GameObject;
+        var animGameObject = e.parms[0] as UnityEngine.GameObject;
         var explode = UnityEngine.Object.Instantiate(levelLoader.particles[6]) as UnityEngine.GameObject;
         explode.transform.position = new UnityEngine.Vector3(animGameObject.transform.position.x,
                                                              animGameObject.transform.position.y,
