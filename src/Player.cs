@@ -2469,8 +2469,8 @@ public class Player: UnityEngine.MonoBehaviour
         if (SaveManager.DebugBuild)
         {
             // Debug GUI is scaled to a 768-wide layout.
-            var height = UnityEngine.Screen.width / 768f;
-            var matrix = UnityEngine.Matrix4x4.Scale(new UnityEngine.Vector3(height, height, height));
+            var scale = UnityEngine.Screen.width / 768f;
+            var matrix = UnityEngine.Matrix4x4.Scale(new UnityEngine.Vector3(scale, scale, scale));
             UnityEngine.GUI.matrix = matrix;
             UnityEngine.GUI.skin.label.alignment = UnityEngine.TextAnchor.UpperRight;
             // Display Current Player's Level State.
@@ -4065,8 +4065,8 @@ public class Player: UnityEngine.MonoBehaviour
         var eventPath = mainController.worldIndex+"-"+levelNum.ToString("D2");
         Analytics.gua.sendEventHit("Level", "Continue", eventPath);
         
-        var level = UnityEngine.Random.Range(1, 4);
-        mainController.soundManager.StartCoroutine(mainController.soundManager.xFadeMusic("gameplay_" + level + "_loop"));
+        var track = UnityEngine.Random.Range(1, 4);
+        mainController.soundManager.StartCoroutine(mainController.soundManager.xFadeMusic("gameplay_" + track + "_loop"));
         SoundManager.PlaySound("cheer");
         GhostMode = true;
         Invoke("EndGhostMode", 3);
