@@ -2283,17 +2283,17 @@ public class Player: UnityEngine.MonoBehaviour
     /// </summary>
     private bool CheckForgive(int currX, int currY)
     {
-        var load = false;
+        var hitLaser = false;
         var tile = levelLoader.tileMap[currX, currY];
         if (tile.objectLayer == 77 || tile.objectLayer == 76)
         {
-            load = true;
+            hitLaser = true;
             if (!tapStop)
             {
                 HitFlash(15, true, tile.objectSprite.transform.Find("laser").GetComponent<tk2dSprite>().color);
             }
         }
-        return load;
+        return hitLaser;
     }
 
     /// <summary>
@@ -3685,9 +3685,9 @@ public class Player: UnityEngine.MonoBehaviour
                     inner.SetSprite(levelLoader.GameCollection, "CoinSpin0001");
                     inner.SortingOrder = 1;
                     newCoin.AddComponent<tk2dSpriteAnimator>();
-                    var inner4 = newCoin.GetComponent<tk2dSpriteAnimator>();
-                    inner4.Library = levelLoader.CoinAnimation;
-                    inner4.Play("spin");
+                    var animator = newCoin.GetComponent<tk2dSpriteAnimator>();
+                    animator.Library = levelLoader.CoinAnimation;
+                    animator.Play("spin");
                     Holoville.HOTween.HOTween.To(newCoin.transform, 1f,
                                                  new Holoville.HOTween.TweenParms().Prop("position",
                                                                                          newCoin.transform.position + UnityEngine.Vector3.up*64).
