@@ -995,28 +995,28 @@ public class Player: UnityEngine.MonoBehaviour
         {
             if (Direction == 1)
             {
-                if (y + 1 < levelLoader.mapHeight && levelLoader.tileMap[x, y + 1].objectLayer == 65)
+                if (y + 1 < levelLoader.mapHeight && levelLoader.tileMap[x, y + 1].objectLayer == LevelLoader.tWorm)
                 {
                     isConveyoring = false;
                 }
             }
             else if (Direction == 2)
             {
-                if (x + 1 < levelLoader.mapWidth && levelLoader.tileMap[x + 1, y].objectLayer == 65)
+                if (x + 1 < levelLoader.mapWidth && levelLoader.tileMap[x + 1, y].objectLayer == LevelLoader.tWorm)
                 {
                     isConveyoring = false;
                 }
             }
             else if (Direction == 3)
             {
-                if (y - 1 >= 0 && levelLoader.tileMap[x, y - 1].objectLayer == 65)
+                if (y - 1 >= 0 && levelLoader.tileMap[x, y - 1].objectLayer == LevelLoader.tWorm)
                 {
                     isConveyoring = false;
                 }
             }
             else if (Direction == 4)
             {
-                if (x - 1 >= 0 && levelLoader.tileMap[x - 1, y].objectLayer == 65)
+                if (x - 1 >= 0 && levelLoader.tileMap[x - 1, y].objectLayer == LevelLoader.tWorm)
                 {
                     isConveyoring = false;
                 }
@@ -1142,7 +1142,7 @@ public class Player: UnityEngine.MonoBehaviour
         }
         // On a 78 tile the sprite lift is applied instantly rather than tweened. The switch
         // graphic is correct at the moment of landing.
-        if (levelLoader.tileMap[x, y].objectLayer == 78)
+        if (levelLoader.tileMap[x, y].objectLayer == LevelLoader.tSwitch)
         {
             // We set the position to position instantly so there's no delay check
             playerSpiffy.transform.localPosition =
@@ -1194,27 +1194,27 @@ public class Player: UnityEngine.MonoBehaviour
     private void CheckCurrentTileHop()
     {
         // Immidiately check if we're a portal
-        if (levelLoader.tileMap[x, y].objectLayer == 51)
+        if (levelLoader.tileMap[x, y].objectLayer == LevelLoader.tExit)
         {
             EnterExit();
         }
-        else if (levelLoader.tileMap[x, y].collisionLayer == 105)
+        else if (levelLoader.tileMap[x, y].collisionLayer == LevelLoader.tUnderOneWayUp)
         {
             ForcedSwipe(1);
         }
-        else if (levelLoader.tileMap[x, y].collisionLayer == 102)
+        else if (levelLoader.tileMap[x, y].collisionLayer == LevelLoader.tUnderOneWayRight)
         {
             ForcedSwipe(2);
         }
-        else if (levelLoader.tileMap[x, y].collisionLayer == 103)
+        else if (levelLoader.tileMap[x, y].collisionLayer == LevelLoader.tUnderOneWayDown)
         {
             ForcedSwipe(3);
         }
-        else if (levelLoader.tileMap[x, y].collisionLayer == 104)
+        else if (levelLoader.tileMap[x, y].collisionLayer == LevelLoader.tUnderOneWayLeft)
         {
             ForcedSwipe(4);
         }
-        if (levelLoader.tileMap[x, y].objectLayer == 65)
+        if (levelLoader.tileMap[x, y].objectLayer == LevelLoader.tWorm)
         {
             TileData currentTile;
             var tileArray = levelLoader.tileMap;
@@ -1643,7 +1643,7 @@ public class Player: UnityEngine.MonoBehaviour
                     }
                     // Standing on a 78 tile lifts the sprite by switchOffset over 0.1 s, to match
                     // the raised-receiver look that HopBack applies instantly.
-                    if (levelLoader.tileMap[x, y].objectLayer == 78)
+                    if (levelLoader.tileMap[x, y].objectLayer == LevelLoader.tSwitch)
                     {
                         switchTween =
                             Holoville.HOTween.HOTween.To(playerSpiffy.transform, 0.1f,
@@ -1852,7 +1852,7 @@ public class Player: UnityEngine.MonoBehaviour
             // No problems while in ghost mode!
             return;
         }
-        if (levelLoader.tileMap[x, y].collisionLayer == 105)
+        if (levelLoader.tileMap[x, y].collisionLayer == LevelLoader.tUnderOneWayUp)
             // UP Conveyor
         {
             if (type == "Both" || type == "UpDown")
@@ -1861,7 +1861,7 @@ public class Player: UnityEngine.MonoBehaviour
                 ForcedSwipe(1);
             }
         }
-        else if (levelLoader.tileMap[x, y].collisionLayer == 102)
+        else if (levelLoader.tileMap[x, y].collisionLayer == LevelLoader.tUnderOneWayRight)
             // RIGHT Converyor
         {
             if (type == "Both" || type == "LeftRight")
@@ -1870,7 +1870,7 @@ public class Player: UnityEngine.MonoBehaviour
                 ForcedSwipe(2);
             }
         }
-        else if (levelLoader.tileMap[x, y].collisionLayer == 103)
+        else if (levelLoader.tileMap[x, y].collisionLayer == LevelLoader.tUnderOneWayDown)
             // DOWN Conveyor
         {
             if (type == "Both" || type == "UpDown")
@@ -1879,7 +1879,7 @@ public class Player: UnityEngine.MonoBehaviour
                 ForcedSwipe(3);
             }
         }
-        else if (levelLoader.tileMap[x, y].collisionLayer == 104)
+        else if (levelLoader.tileMap[x, y].collisionLayer == LevelLoader.tUnderOneWayLeft)
             // LEFT conveyor
         {
             if (type == "Both" || type == "LeftRight")
@@ -1911,7 +1911,7 @@ public class Player: UnityEngine.MonoBehaviour
     {
         // Immidiately check if we're a portal
 
-        if (levelLoader.tileMap[x, y].objectLayer == 51) // Phil is resting on the portal
+        if (levelLoader.tileMap[x, y].objectLayer == LevelLoader.tExit) // Phil is resting on the portal
         {
             EnterExit();
         }
@@ -1921,7 +1921,7 @@ public class Player: UnityEngine.MonoBehaviour
         }
 
         // Check if we have tutorial data.
-        if (levelLoader.tileMap[x, y].backgroundLayer == 106)
+        if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tUnderTrigger)
         {
             for (var i = 0; i < levelLoader.tutorialData.Count; i++)
             {
@@ -2013,7 +2013,7 @@ public class Player: UnityEngine.MonoBehaviour
 
         // Standing on a receiver (78) switches off every laser (76/77) with the same valueLayer.
         // The laser tile's objectLayer is cleared to 0, so it no longer blocks or shocks.
-        if (levelLoader.tileMap[x, y].objectLayer == 78) // Check Receiver
+        if (levelLoader.tileMap[x, y].objectLayer == LevelLoader.tSwitch) // Check Receiver
         {
             TileData temp;
             var tileArray = levelLoader.tileMap;
@@ -2028,7 +2028,7 @@ public class Player: UnityEngine.MonoBehaviour
                     temp = tileArray[i, j];
                     if (temp.x == x && temp.y == y)
                         continue;
-                    if (temp.objectLayer == 77 || temp.objectLayer == 76)
+                    if (temp.objectLayer == LevelLoader.tDoorHorizontal || temp.objectLayer == LevelLoader.tDoorVertical)
                     {
                         if (levelLoader.tileMap[x, y].valueLayer == temp.valueLayer)
                         {
@@ -2050,7 +2050,7 @@ public class Player: UnityEngine.MonoBehaviour
 
         // Arriving on a teleporter (65) jumps to its partner, which has the same valueLayer and a
         // different position.
-        if (levelLoader.tileMap[x, y].objectLayer == 65) // Check for Portal
+        if (levelLoader.tileMap[x, y].objectLayer == LevelLoader.tWorm) // Check for Portal
         {
             TileData temp;
             var tileArray = levelLoader.tileMap;
@@ -2285,7 +2285,7 @@ public class Player: UnityEngine.MonoBehaviour
     {
         var hitLaser = false;
         var tile = levelLoader.tileMap[currX, currY];
-        if (tile.objectLayer == 77 || tile.objectLayer == 76)
+        if (tile.objectLayer == LevelLoader.tDoorHorizontal || tile.objectLayer == LevelLoader.tDoorVertical)
         {
             hitLaser = true;
             if (!tapStop)
@@ -2405,15 +2405,15 @@ public class Player: UnityEngine.MonoBehaviour
             // Any conveyor on the neighbour enables potential movement in the current facing. This
             // lets a swipe re-queue a direction while the player rides a conveyor. The flag is
             // cleared again at the start of each Movement step.
-            if (temp.collisionLayer == 105 || temp.collisionLayer == 103 || temp.collisionLayer == 104 ||
-                temp.collisionLayer == 102)
+            if (temp.collisionLayer == LevelLoader.tUnderOneWayUp || temp.collisionLayer == LevelLoader.tUnderOneWayDown || temp.collisionLayer == LevelLoader.tUnderOneWayLeft ||
+                temp.collisionLayer == LevelLoader.tUnderOneWayRight)
             {
                 allowConveyorPotential = true;
             }
         }
 
         // A portal only hurts while its worm is breaching.
-        if (temp.objectLayer == 65 && !potential && temp.objectSprite.GetComponent<Boid>().isBreaching)
+        if (temp.objectLayer == LevelLoader.tWorm && !potential && temp.objectSprite.GetComponent<Boid>().isBreaching)
         {
             TileCheck = 3;
         }
@@ -2455,7 +2455,7 @@ public class Player: UnityEngine.MonoBehaviour
         // the object is not collidable.
         if (requireEmpty)
         {
-            if (temp.objectLayer != 0 && temp.objectLayer != 65)
+            if (temp.objectLayer != 0 && temp.objectLayer != LevelLoader.tWorm)
             {
                 TileCheck = 5;
             }
@@ -2585,7 +2585,7 @@ public class Player: UnityEngine.MonoBehaviour
                     {
                         id = check;
                         hitObject = levelLoader.tileMap[x, y + 1].objectSprite;
-                        if (levelLoader.tileMap[x, y + 1].backgroundLayer == 500)
+                        if (levelLoader.tileMap[x, y + 1].backgroundLayer == LevelLoader.tStenchman)
                         {
                             TileCheck = true;
                         }
@@ -2603,7 +2603,7 @@ public class Player: UnityEngine.MonoBehaviour
                     {
                         id = check;
                         hitObject = levelLoader.tileMap[x + 1, y].objectSprite;
-                        if (levelLoader.tileMap[x + 1, y].backgroundLayer == 500)
+                        if (levelLoader.tileMap[x + 1, y].backgroundLayer == LevelLoader.tStenchman)
                         {
                             TileCheck = true;
                         }
@@ -2621,7 +2621,7 @@ public class Player: UnityEngine.MonoBehaviour
                     {
                         id = check;
                         hitObject = levelLoader.tileMap[x, y - 1].objectSprite;
-                        if (levelLoader.tileMap[x, y - 1].backgroundLayer == 500)
+                        if (levelLoader.tileMap[x, y - 1].backgroundLayer == LevelLoader.tStenchman)
                         {
                             TileCheck = true;
                         }
@@ -2639,7 +2639,7 @@ public class Player: UnityEngine.MonoBehaviour
                     {
                         id = check;
                         hitObject = levelLoader.tileMap[x - 1, y].objectSprite;
-                        if (levelLoader.tileMap[x - 1, y].backgroundLayer == 500)
+                        if (levelLoader.tileMap[x - 1, y].backgroundLayer == LevelLoader.tStenchman)
                         {
                             TileCheck = true;
                         }
@@ -2658,7 +2658,7 @@ public class Player: UnityEngine.MonoBehaviour
                 c.CalcDamage(0);
             }
             //override punch, charge up attacks
-            if (id == 72) // Reset Wood Punch To 0
+            if (id == LevelLoader.tWood) // Reset Wood Punch To 0
             {
                 punchDidNoDmgWood++;
                 if (punchDidNoDmgWood > 12 && SaveManager.PlayerSlots[SaveManager.CurrentSlot].DynamicTutorials[0] < 3)
@@ -2671,7 +2671,7 @@ public class Player: UnityEngine.MonoBehaviour
                     SetTutorial("Popup1");
                 }
             }
-            else if (id == 55) // Reset Stone Punch To 0
+            else if (id == LevelLoader.tStone) // Reset Stone Punch To 0
             {
                 punchDidNoDmgStone++;
                 if (punchDidNoDmgStone > 12 && SaveManager.PlayerSlots[SaveManager.CurrentSlot].DynamicTutorials[1] < 3)
@@ -4294,23 +4294,23 @@ public class Player: UnityEngine.MonoBehaviour
         // Determines if the player is allowed to pause.
         if (isMoving)
         {
-            if (levelLoader.tileMap[x, y].objectLayer == 51 || levelLoader.tileMap[x, y].objectLayer == 65)
+            if (levelLoader.tileMap[x, y].objectLayer == LevelLoader.tExit || levelLoader.tileMap[x, y].objectLayer == LevelLoader.tWorm)
             {
                 cantPause = true;
             }
-            else if (x + 1 < levelLoader.mapWidth && (levelLoader.tileMap[x + 1, y].objectLayer == 51 || levelLoader.tileMap[x + 1, y].objectLayer == 65))
+            else if (x + 1 < levelLoader.mapWidth && (levelLoader.tileMap[x + 1, y].objectLayer == LevelLoader.tExit || levelLoader.tileMap[x + 1, y].objectLayer == LevelLoader.tWorm))
             {
                 cantPause = true;
             }
-            else if (x - 1 >= 0 && (levelLoader.tileMap[x - 1, y].objectLayer == 51 || levelLoader.tileMap[x - 1, y].objectLayer == 65))
+            else if (x - 1 >= 0 && (levelLoader.tileMap[x - 1, y].objectLayer == LevelLoader.tExit || levelLoader.tileMap[x - 1, y].objectLayer == LevelLoader.tWorm))
             {
                 cantPause = true;
             }
-            else if (y + 1 < levelLoader.mapHeight && (levelLoader.tileMap[x, y + 1].objectLayer == 51 || levelLoader.tileMap[x, y + 1].objectLayer == 65))
+            else if (y + 1 < levelLoader.mapHeight && (levelLoader.tileMap[x, y + 1].objectLayer == LevelLoader.tExit || levelLoader.tileMap[x, y + 1].objectLayer == LevelLoader.tWorm))
             {
                 cantPause = true;
             }
-            else if (y - 1 >= 0 && (levelLoader.tileMap[x, y - 1].objectLayer == 51 || levelLoader.tileMap[x, y - 1].objectLayer == 65))
+            else if (y - 1 >= 0 && (levelLoader.tileMap[x, y - 1].objectLayer == LevelLoader.tExit || levelLoader.tileMap[x, y - 1].objectLayer == LevelLoader.tWorm))
             {
                 cantPause = true;
             }
