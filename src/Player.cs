@@ -1929,40 +1929,40 @@ public class Player: UnityEngine.MonoBehaviour
                 var currTut = levelLoader.tutorialData[i].Split("-"[0]);
                 switch (levelLoader.tileMap[x, y].valueLayer)
                 {
-                    case 5:
+                    case LevelLoader.tOption1:
                         if (int.Parse(currTut[0]) == 1) shouldDo = true;
                         break;
-                    case 6:
+                    case LevelLoader.tOption2:
                         if (int.Parse(currTut[0]) == 2) shouldDo = true;
                         break;
-                    case 7:
+                    case LevelLoader.tOption3:
                         if (int.Parse(currTut[0]) == 3) shouldDo = true;
                         break;
-                    case 8:
+                    case LevelLoader.tOption4:
                         if (int.Parse(currTut[0]) == 4) shouldDo = true;
                         break;
-                    case 9:
+                    case LevelLoader.tOption5:
                         if (int.Parse(currTut[0]) == 5) shouldDo = true;
                         break;
-                    case 10:
+                    case LevelLoader.tOption6:
                         if (int.Parse(currTut[0]) == 6) shouldDo = true;
                         break;
-                    case 35:
+                    case LevelLoader.tOption7:
                         if (int.Parse(currTut[0]) == 7) shouldDo = true;
                         break;
-                    case 36:
+                    case LevelLoader.tOption8:
                         if (int.Parse(currTut[0]) == 8) shouldDo = true;
                         break;
-                    case 37:
+                    case LevelLoader.tOption9:
                         if (int.Parse(currTut[0]) == 9) shouldDo = true;
                         break;
-                    case 32:
+                    case LevelLoader.tOption10:
                         if (int.Parse(currTut[0]) == 10) shouldDo = true;
                         break;
-                    case 33:
+                    case LevelLoader.tOption11:
                         if (int.Parse(currTut[0]) == 11) shouldDo = true;
                         break;
-                    case 34:
+                    case LevelLoader.tOption12:
                         if (int.Parse(currTut[0]) == 12) shouldDo = true;
                         break;
                 }
