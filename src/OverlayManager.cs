@@ -484,9 +484,9 @@ public class OverlayManager : MonoBehaviour {
         centerAnchor.transform.Find("Crud").Find("CloseCrud").gameObject.SetActive(true);
 
         SoundManager.PlaySound("purchase");            
-        // The stored amount is the literal 100 while the counter shows FacebookShareEarned, and
-        // the popup text in ShowCrud also says 100. All three must be changed together.
-        SaveManager.Save(SaveManager.CurrentSlot, "Coin", 100, true);
+        // The popup text in ShowCrud says 100, so it must be changed together with
+        // FacebookShareEarned.
+        SaveManager.Save(SaveManager.CurrentSlot, "Coin", FacebookShareEarned, true);
         ShowCoins(true, FacebookShareEarned);
     }
 
@@ -670,8 +670,8 @@ public class OverlayManager : MonoBehaviour {
         title.text = levelLoader.Crud[1];
         info.text = levelLoader.Crud[2];
 
-        // These strings must match FacebookShareEarned, the 100 stored in FacebookSuccess, and the
-        // 50 awarded in EarnCrud.
+        // These strings must match FacebookShareEarned, which FacebookSuccess stores and shows, and
+        // the 50 awarded in EarnCrud.
         shareInfo.text = "SHARE ON FACEBOOK FOR 100 EXTRA COINS";
         shared.text = "+100";
         earned.text = "+50";
