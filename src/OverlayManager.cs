@@ -559,15 +559,14 @@ public class OverlayManager : MonoBehaviour {
         FocusManager.AddItem(closeCrudInfo);
         FocusManager.SetFocus(closeCrudInfo);
 
-        // Despite its name, this holds the prefab's scale. It becomes the tween target, and the
-        // popup starts from zero scale.
-        Vector3 localPosition = obj.transform.localScale;
+        // The prefab's scale becomes the tween target, and the popup starts from zero scale.
+        Vector3 localScale = obj.transform.localScale;
         obj.transform.localScale = new Vector3(0, 0, 0);
 
         Holoville.HOTween.TweenParms parms = new Holoville.HOTween.TweenParms();
         parms.Delay(delay);
         parms.Ease(Holoville.HOTween.EaseType.EaseOutCubic);
-        parms.Prop("localScale", localPosition);
+        parms.Prop("localScale", localScale);
         parms.OnStart(StartAnimating);
         parms.OnComplete(DoneAnimating);
         Holoville.HOTween.HOTween.To(obj.transform, animationSpeed, parms);
