@@ -587,8 +587,7 @@ public class OverlayManager : MonoBehaviour {
                 // Only the code field is stripped of spaces and newlines for matching, while the
                 // returned fields keep their raw text.
                 if (RemoveEmpties(pieces[1], false) == infoName) {
-                    string[] values = new string[4] { pieces[1], pieces[2], pieces[3], pieces[0] };
-                    return values;
+                    return new string[4] { pieces[1], pieces[2], pieces[3], pieces[0] };
                 }
             }
         }
