@@ -922,7 +922,7 @@ public class SaveManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Adds a "world:name:pillbugs:score:stars:locked" entry for a level with no saved entry yet.
+	/// Adds a "world:name:pillbugs:score:stars:unlocked" entry for a level with no saved entry yet.
 	/// Progress already saved is never overwritten, so reloading levels keeps scores.
 	/// </summary>
 	public void GenerateNewLevel(int worldNum, string txtName, bool firstLevel = false)
@@ -942,15 +942,15 @@ public class SaveManager : MonoBehaviour
 		
 		if (!hasSaved)
 		{
-			string locked = string.Empty;
+			string unlocked = string.Empty;
 			// Every level of world 0 is created with field 5 set to 1, as is the first level of
 			// every other world.
-			if (firstLevel || worldNum == 0) { locked = "1"; }
-			else { locked = "0"; }
+			if (firstLevel || worldNum == 0) { unlocked = "1"; }
+			else { unlocked = "0"; }
 			
 			if (UnlockAll)
 			{
-				locked = "1";
+				unlocked = "1";
 			}
 			
 			// In cheat mode the name must split on '_' into at least three parts with numbers in
@@ -963,14 +963,14 @@ public class SaveManager : MonoBehaviour
 				
 				if (tempWorld < cheatWorld || (tempWorld == cheatWorld && tempLevel <= cheatLevel))
 				{
-					locked = "1";
+					unlocked = "1";
 				}
 			}
 			
 			// New levels start with 0 pillbugs, 0 score and 0 stars. Field 5 holds "1" when the
 			// level may be entered; GoToChallengeLevel, CheckNextLevel and the unlock methods all
 			// read it that way.
-			string newLevel = worldNum + ":" + txtName + ":0:0:0:" + locked;
+			string newLevel = worldNum + ":" + txtName + ":0:0:0:" + unlocked;
 			List<string> tempLevelStats = PlayerSlots[CurrentSlot].LevelStats;
 			tempLevelStats.Add(newLevel);
 			PlayerSlots[CurrentSlot].LevelStats = tempLevelStats;
@@ -1179,7 +1179,7 @@ public class SaveManager : MonoBehaviour
 				int savePillbugs = int.Parse(result[2]);
 				int saveScore = int.Parse(result[3]);
 				int saveStars = int.Parse(result[4]);
-				int saveLocked = int.Parse(result[5]);
+				int saveUnlocked = int.Parse(result[5]);
 				
 				// Each value is kept independently. A run with a higher score but fewer stars
 				// raises only the score.
@@ -1210,7 +1210,7 @@ public class SaveManager : MonoBehaviour
 						string[] result2 = playerSlot.LevelStats[i].Split(new char[] { ':' });
 						
 						List<string> tempLevelStats = playerSlot.LevelStats;
-						tempLevelStats[i] = result2[0] + ":" + result2[1] + ":" + savePillbugs + ":" + saveScore + ":" + saveStars + ":" + saveLocked;
+						tempLevelStats[i] = result2[0] + ":" + result2[1] + ":" + savePillbugs + ":" + saveScore + ":" + saveStars + ":" + saveUnlocked;
 						playerSlot.LevelStats = tempLevelStats;
 						PlayerSlots[CurrentSlot] = playerSlot;
 					}
@@ -1248,12 +1248,12 @@ public class SaveManager : MonoBehaviour
 				int savePillbugs = int.Parse(result[2]);
 				int saveScore = int.Parse(result[3]);
 				int saveStars = int.Parse(result[4]);
-				int saveLocked = int.Parse(result[5]);
+				int saveUnlocked = int.Parse(result[5]);
 				
 				if (statType == "score") { stat = saveScore; }
 				else if (statType == "stars") { stat = saveStars; }
 				else if (statType == "pillbugs") { stat = savePillbugs; }
-				else if (statType == "unlock") { stat = saveLocked; }
+				else if (statType == "unlock") { stat = saveUnlocked; }
 				return stat;
 			}
 		}
