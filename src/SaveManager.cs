@@ -559,15 +559,15 @@ public class SaveManager : MonoBehaviour
 	/// </summary>
 	public static int GetTotalStarsEarned()
 	{
-		int score = 0;
+		int totalStars = 0;
 		List<string> levelStats = PlayerSlots[CurrentSlot].LevelStats;
 		foreach(string line in levelStats)
 		{
 			string[] result = line.Split(new char[] { ':' });
-			score += int.Parse(result[4]);
+			totalStars += int.Parse(result[4]);
 		}
 		
-		return score;
+		return totalStars;
 	}
 
 	/// <summary>
