@@ -612,7 +612,7 @@ public class OverlayManager : MonoBehaviour {
     }
 
     private void HideCrudInfoComplete(Holoville.HOTween.TweenEvent e) {
-        GameObject obj = (GameObject)((object[])e.parms)[0];
+        GameObject obj = (GameObject)e.parms[0];
         Destroy(obj);
 
         // CrudUIManager is optional; it is notified only if one exists in the scene.
@@ -738,7 +738,7 @@ public class OverlayManager : MonoBehaviour {
     }
 
     private void HideCrudComplete(Holoville.HOTween.TweenEvent e) {
-        GameObject obj = (GameObject)((object[])e.parms)[0];
+        GameObject obj = (GameObject)e.parms[0];
         Destroy(obj);
         DoneAnimating();
     }
@@ -784,7 +784,7 @@ public class OverlayManager : MonoBehaviour {
     }
 
     private void HideInfoComplete(Holoville.HOTween.TweenEvent e) {
-        GameObject obj = (GameObject)((object[])e.parms)[0];
+        GameObject obj = (GameObject)e.parms[0];
         Destroy(obj);
         DoneAnimating();
     }
@@ -917,7 +917,7 @@ public class OverlayManager : MonoBehaviour {
 
     private void StarSound(Holoville.HOTween.TweenEvent e) {
         SoundManager.PlaySound("star");
-        ParticleSystem parSys = (ParticleSystem)((object[])e.parms)[0];
+        ParticleSystem parSys = (ParticleSystem)e.parms[0];
         parSys.Play();
     }
 
@@ -947,7 +947,7 @@ public class OverlayManager : MonoBehaviour {
     }
 
     private void HideVictoryComplete(Holoville.HOTween.TweenEvent e) {
-        GameObject obj = (GameObject)((object[])e.parms)[0];
+        GameObject obj = (GameObject)e.parms[0];
         Destroy(obj);
         DoneAnimating();
     }
@@ -1030,7 +1030,7 @@ public class OverlayManager : MonoBehaviour {
     }
 
     private void HideDefeatComplete(Holoville.HOTween.TweenEvent e) {
-        GameObject obj = (GameObject)((object[])e.parms)[0];
+        GameObject obj = (GameObject)e.parms[0];
         Destroy(obj);
         DoneAnimating();
     }
@@ -1088,7 +1088,7 @@ public class OverlayManager : MonoBehaviour {
     }
 
     private void HideTutorialComplete(Holoville.HOTween.TweenEvent e) {
-        GameObject obj = (GameObject)((object[])e.parms)[0];
+        GameObject obj = (GameObject)e.parms[0];
         Destroy(obj);        
         DoneAnimating();
     }
@@ -1166,7 +1166,7 @@ public class OverlayManager : MonoBehaviour {
     }
 
     private void HidePauseComplete(Holoville.HOTween.TweenEvent e) {
-        GameObject obj = (GameObject)((object[])e.parms)[0];
+        GameObject obj = (GameObject)e.parms[0];
         Destroy(obj);
         DoneAnimating();
     }
@@ -1318,7 +1318,7 @@ public class OverlayManager : MonoBehaviour {
        
         // quickload reaches the callback boxed; ToString restores the scene name, and "" means no
         // load.
-        string quickloadName = ((object[])e.parms)[0].ToString();
+        string quickloadName = e.parms[0].ToString();
         // An empty quickload means a plain fade; a scene name loads that scene once the fade is
         // opaque, after starting the Game music.
         if(quickloadName.Length > 0){
@@ -1348,7 +1348,7 @@ public class OverlayManager : MonoBehaviour {
     }
 
     private void HideFadeComplete(Holoville.HOTween.TweenEvent e) {
-        GameObject obj = (GameObject)((object[])e.parms)[0];
+        GameObject obj = (GameObject)e.parms[0];
         Destroy(obj);
         DoneAnimating();
     }
@@ -1430,7 +1430,7 @@ public class OverlayManager : MonoBehaviour {
     }
 
     private void FlyCoinComplete(Holoville.HOTween.TweenEvent e) {
-        GameObject obj = (GameObject)((object[])e.parms)[0];
+        GameObject obj = (GameObject)e.parms[0];
         // At the top of its flight, the coin sprite is hidden and its particle burst shown. The
         // text then fades over 1 s before the whole object is destroyed.
         obj.GetComponent<Renderer>().enabled = false;
@@ -1443,7 +1443,7 @@ public class OverlayManager : MonoBehaviour {
     }
 
     private void DestroyFlyText(Holoville.HOTween.TweenEvent e) {
-        GameObject obj = (GameObject)((object[])e.parms)[0];
+        GameObject obj = (GameObject)e.parms[0];
         Destroy(obj);
     }
 
@@ -1452,7 +1452,7 @@ public class OverlayManager : MonoBehaviour {
         if (e != null) {
             // When called as a tween callback, the first parameter must be a boxed float, or the
             // cast throws.
-            delay = (float)((object[])e.parms)[0];
+            delay = (float)e.parms[0];
         }
 
         tk2dTextMesh coinText = coins.transform.Find("Text").GetComponent<tk2dTextMesh>();
@@ -1522,7 +1522,7 @@ public class OverlayManager : MonoBehaviour {
     }
 
     private void HideVignetteComplete(Holoville.HOTween.TweenEvent e) {
-        GameObject obj = (GameObject)((object[])e.parms)[0];
+        GameObject obj = (GameObject)e.parms[0];
         Destroy(obj);
     }
 
