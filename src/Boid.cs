@@ -27,8 +27,6 @@ public class Boid : MonoBehaviour
 	private int punchCycle = 1;
 	private bool started = false;
 
-	private static Dictionary<string, int> ny;
-
 
 
 	public void StartBoid(string boidType)
