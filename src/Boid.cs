@@ -77,8 +77,7 @@ public class Boid : MonoBehaviour
 			}
 
 			// Random.Range with ints excludes the upper bound, so the start direction is 1 to 4.
-			int ingoal = Random.Range (1, 5);
-			StartCoroutine (Movement (ingoal));
+			StartCoroutine (Movement (Random.Range (1, 5)));
 		}
 		started = true;
 	}
@@ -103,9 +102,7 @@ public class Boid : MonoBehaviour
 		if (aiType == "Worm") {
 			if (isBreaching) {
 				Player current = levelLoader.player.GetComponent<Player> ();
-				int playerX = current.x;
-				int playerY = current.y;
-				Vector2 playerTile = new Vector2 (playerX, playerY);
+				Vector2 playerTile = new Vector2 (current.x, current.y);
 				Vector2 wormTile = new Vector2 (this.x, this.y);
 				if (playerTile == wormTile)
 					current.HitFlash (LevelLoader.weaponData [6].damageEnemies);

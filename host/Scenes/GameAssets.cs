@@ -49,7 +49,7 @@ namespace Host
             CoronaAnim = Library("CoronaAnimation", Loop, "1", "2", "3", "4");
             WormAnim = Library("WormAnimation", Loop, "Idle");
             Clip(WormAnim, Once, "Hit", "Death");
-            // Hit clips must end: Boid.Movement waits while one plays (Boid.cs:316-321).
+            // Hit clips must end: Boid.Movement waits while one plays (Boid.cs:313-318).
             SlugAnim = Library("SlugAnimation", Loop, "Forward", "Backward", "Left");
             Clip(SlugAnim, Once, "HitForward", "HitBackward", "HitLeft", "DeathForward", "DeathBackward", "DeathLeft");
             StenchlingAnim = Library("StenchlingAnimation", Loop, "Forward", "Backward", "Right");
