@@ -197,7 +197,7 @@ public class Boid : MonoBehaviour
 							HOTween.To(t.objectSprite.transform.Find("Closed"),0.5f,new TweenParms().AutoKill().Ease(EaseType.EaseOutBounce).Prop("localScale",new Vector3(1,0,1)));
 							// 65 is the worm objectLayer value that the pair match in Update and
 							// KillAttachedWorm relies on.
-							levelLoader.tileMap[t.x,t.y].objectLayer = 65;
+							levelLoader.tileMap[t.x,t.y].objectLayer = LevelLoader.tWorm;
 							found = true;
 							break;
 						}
@@ -214,7 +214,7 @@ public class Boid : MonoBehaviour
 			}
 			SoundManager.PlaySound("worm_open");
 			HOTween.To(levelLoader.tileMap[x,y].objectSprite.transform.Find("Closed"),0.5f,new TweenParms().AutoKill().Ease(EaseType.EaseOutBounce).Prop("localScale",new Vector3(1,0,1)));
-			levelLoader.tileMap[x,y].objectLayer = 65;
+			levelLoader.tileMap[x,y].objectLayer = LevelLoader.tWorm;
 		}
 	}
 
@@ -394,27 +394,27 @@ public class Boid : MonoBehaviour
 	private bool CheckCurrentTile()
 	{
 		//Turn Up
-		if(levelLoader.tileMap[x,y].collisionLayer == 105 ) {
+		if(levelLoader.tileMap[x,y].collisionLayer == LevelLoader.tUnderOneWayUp ) {
 			StartCoroutine(Movement(1));
 
 			return false;
 		}
 		
 		//Turn Right
-		if(levelLoader.tileMap[x,y].collisionLayer == 102 ) {
+		if(levelLoader.tileMap[x,y].collisionLayer == LevelLoader.tUnderOneWayRight ) {
 			StartCoroutine(Movement(2));
 
 			return false;
 		}
 		
 		//Turn Down
-		if(levelLoader.tileMap[x,y].collisionLayer == 103) {
+		if(levelLoader.tileMap[x,y].collisionLayer == LevelLoader.tUnderOneWayDown) {
 			StartCoroutine(Movement(3));
 
 			return false;
 		}
 		//Turn Left
-		if(levelLoader.tileMap[x,y].collisionLayer == 104 ) {
+		if(levelLoader.tileMap[x,y].collisionLayer == LevelLoader.tUnderOneWayLeft ) {
 			StartCoroutine(Movement(4));
 
 			return false;
