@@ -251,7 +251,7 @@ public class Hank : MonoBehaviour {
 				foreach(TileData bossDoor in levelLoader.StoredBossDoors1){
 					// All three cases share one body; only the door list differs, picked by the
 					// stage just cleared.
-					if((AudioSource)levelLoader.tileMap[bossDoor.x, bossDoor.y].objectSprite.transform.Find("laserhum").GetComponent<AudioSource>()){
+					if(levelLoader.tileMap[bossDoor.x, bossDoor.y].objectSprite.transform.Find("laserhum").GetComponent<AudioSource>()){
 						Destroy(levelLoader.tileMap[bossDoor.x, bossDoor.y].objectSprite.transform.Find("laserhum").GetComponent<AudioSource>());
 					}
 					levelLoader.tileMap[bossDoor.x, bossDoor.y].objectSprite.transform.Find("laser").gameObject.SetActive(false);
@@ -262,7 +262,7 @@ public class Hank : MonoBehaviour {
 			case 2:
 				SoundManager.PlaySound("gate_switch", true);
 				foreach(TileData bossDoor in levelLoader.StoredBossDoors2){
-					if((AudioSource)levelLoader.tileMap[bossDoor.x, bossDoor.y].objectSprite.transform.Find("laserhum").GetComponent<AudioSource>()){
+					if(levelLoader.tileMap[bossDoor.x, bossDoor.y].objectSprite.transform.Find("laserhum").GetComponent<AudioSource>()){
 						Destroy(levelLoader.tileMap[bossDoor.x, bossDoor.y].objectSprite.transform.Find("laserhum").GetComponent<AudioSource>());
 					}
 					levelLoader.tileMap[bossDoor.x, bossDoor.y].objectSprite.transform.Find("laser").gameObject.SetActive(false);
@@ -273,7 +273,7 @@ public class Hank : MonoBehaviour {
 			case 3:
 				SoundManager.PlaySound("gate_switch", true);
 				foreach(TileData bossDoor in levelLoader.StoredBossDoors3){
-					if((AudioSource)levelLoader.tileMap[bossDoor.x, bossDoor.y].objectSprite.transform.Find("laserhum").GetComponent<AudioSource>()){
+					if(levelLoader.tileMap[bossDoor.x, bossDoor.y].objectSprite.transform.Find("laserhum").GetComponent<AudioSource>()){
 						Destroy(levelLoader.tileMap[bossDoor.x, bossDoor.y].objectSprite.transform.Find("laserhum").GetComponent<AudioSource>());
 					}
 					levelLoader.tileMap[bossDoor.x, bossDoor.y].objectSprite.transform.Find("laser").gameObject.SetActive(false);

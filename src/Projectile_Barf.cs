@@ -170,7 +170,7 @@ public class Projectile_Barf : MonoBehaviour
         TriggerCheck();
 
         // The OnComplete parameters arrive boxed in an object array, and element 0 is the facing.
-        int Direction = (int)((object[])e.parms)[0];
+        int Direction = (int)e.parms[0];
         int[] colliders = levelLoader.collidable;
         tk2dSprite sprite = null;
 
