@@ -366,7 +366,7 @@ public class Projectile_Missile : MonoBehaviour
       // Returns true when movement is blocked: either the neighbouring tile's object layer is in
       // collidable or the neighbour is off the map.
       int[] collidable = levelLoader.collidable;
-      bool canMove = false;
+      bool blocked = false;
       //Check clockwise
       if (Direction == 1)
       {
@@ -376,13 +376,13 @@ public class Projectile_Missile : MonoBehaviour
             {
                if (levelLoader.tileMap[x, y + 1].objectLayer == block)
                {
-                  canMove = true;
+                  blocked = true;
                }
             }
          }
          else
          {
-            canMove = true;
+            blocked = true;
          }
       }
       //Check anti-clockwise
@@ -394,13 +394,13 @@ public class Projectile_Missile : MonoBehaviour
             {
                if (levelLoader.tileMap[x + 1, y].objectLayer == block)
                {
-                  canMove = true;
+                  blocked = true;
                }
             }
          }
          else
          {
-            canMove = true;
+            blocked = true;
          }
       }
       //Check down
@@ -412,13 +412,13 @@ public class Projectile_Missile : MonoBehaviour
             {
                if (levelLoader.tileMap[x, y - 1].objectLayer == block)
                {
-                  canMove = true;
+                  blocked = true;
                }
             }
          }
          else
          {
-            canMove = true;
+            blocked = true;
          }
       }
       //Check up
@@ -430,17 +430,17 @@ public class Projectile_Missile : MonoBehaviour
             {
                if (levelLoader.tileMap[x - 1, y].objectLayer == block)
                {
-                  canMove = true;
+                  blocked = true;
                }
             }
          }
          else
          {
-            canMove = true;
+            blocked = true;
          }
       }
       
-      return canMove;
+      return blocked;
    }
    
    //Kill off the projectile

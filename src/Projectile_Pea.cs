@@ -287,7 +287,7 @@ public class Projectile_Pea : MonoBehaviour
    {
       // Returns true when blocked: a collidable neighbour or the map edge.
       int[] collidable = levelLoader.collidable;
-      bool canMove = false;
+      bool blocked = false;
       //Check clockwise
       if (Direction == 1)
       {
@@ -297,13 +297,13 @@ public class Projectile_Pea : MonoBehaviour
             {
                if (levelLoader.tileMap[x, y + 1].objectLayer == block)
                {
-                  canMove = true;
+                  blocked = true;
                }
             }
          }
          else
          {
-            canMove = true;
+            blocked = true;
          }
       }
       //Check anti-clockwise
@@ -315,13 +315,13 @@ public class Projectile_Pea : MonoBehaviour
             {
                if (levelLoader.tileMap[x + 1, y].objectLayer == block)
                {
-                  canMove = true;
+                  blocked = true;
                }
             }
          }
          else
          {
-            canMove = true;
+            blocked = true;
          }
       }
       //Check down
@@ -333,13 +333,13 @@ public class Projectile_Pea : MonoBehaviour
             {
                if (levelLoader.tileMap[x, y - 1].objectLayer == block)
                {
-                  canMove = true;
+                  blocked = true;
                }
             }
          }
          else
          {
-            canMove = true;
+            blocked = true;
          }
       }
       //Check up
@@ -351,17 +351,17 @@ public class Projectile_Pea : MonoBehaviour
             {
                if (levelLoader.tileMap[x - 1, y].objectLayer == block)
                {
-                  canMove = true;
+                  blocked = true;
                }
             }
          }
          else
          {
-            canMove = true;
+            blocked = true;
          }
       }
       
-      return canMove;
+      return blocked;
    }
    
    //Kill off the projectile
