@@ -100,11 +100,11 @@ public class Projectile_Laser : MonoBehaviour
 
         // Hit count for the achievement: blocks that CalcDamage reports true for, plus whatever
         // the player's ray check counts.
-        int loc = 0;
-        loc += CheckPotential(Direction);
-        loc += levelLoader.player.GetComponent<Player>().CheckHitRay(levelLoader.player.transform.position, Direction, 2, true);
-        print("Laser hit " + loc + " things.");
-        SaveManager.Save(SaveManager.CurrentSlot, "AchievementLaser", loc, false);
+        int hitCount = 0;
+        hitCount += CheckPotential(Direction);
+        hitCount += levelLoader.player.GetComponent<Player>().CheckHitRay(levelLoader.player.transform.position, Direction, 2, true);
+        print("Laser hit " + hitCount + " things.");
+        SaveManager.Save(SaveManager.CurrentSlot, "AchievementLaser", hitCount, false);
 
         // Scales to zero across the beam axis, so vertical beams narrow in x and horizontal ones
         // in y.
@@ -127,7 +127,7 @@ public class Projectile_Laser : MonoBehaviour
     int CheckPotential(int Direction)
     {
         int[] colliders = levelLoader.collidable;
-        int loc = 0;
+        int hitCount = 0;
 
         if (Direction == 1)
         {
@@ -145,7 +145,7 @@ public class Projectile_Laser : MonoBehaviour
                                 {
                                     if (levelLoader.tileMap[x, y + i].objectSprite.GetComponent<Block>().CalcDamage(2))
                                     {
-                                        loc++;
+                                        hitCount++;
                                     }
                                 }
                             }
@@ -170,7 +170,7 @@ public class Projectile_Laser : MonoBehaviour
                                 {
                                     if (levelLoader.tileMap[x + i, y].objectSprite.GetComponent<Block>().CalcDamage(2))
                                     {
-                                        loc++;
+                                        hitCount++;
                                     }
                                 }
                             }
@@ -195,7 +195,7 @@ public class Projectile_Laser : MonoBehaviour
                                 {
                                     if (levelLoader.tileMap[x, y - i].objectSprite.GetComponent<Block>().CalcDamage(2))
                                     {
-                                        loc++;
+                                        hitCount++;
                                     }
                                 }
                             }
@@ -220,7 +220,7 @@ public class Projectile_Laser : MonoBehaviour
                                 {
                                     if (levelLoader.tileMap[x - i, y].objectSprite.GetComponent<Block>().CalcDamage(2))
                                     {
-                                        loc++;
+                                        hitCount++;
                                     }
                                 }
                             }
@@ -230,6 +230,6 @@ public class Projectile_Laser : MonoBehaviour
             }
         }
 
-        return loc;
+        return hitCount;
     }
 }
