@@ -22,10 +22,6 @@ public class Projectile_Barf : MonoBehaviour
     LevelLoader levelLoader;
     tk2dSprite sprite;
 
-    public Projectile_Barf()
-    {
-    }
-
 	/// <summary>
 	/// Direction 1 is up, 2 right, 3 down, 4 left. Any other value leaves the offsets at zero and
 	/// starts no tween, so CheckDamage never runs and the object is never destroyed.

@@ -29,10 +29,6 @@ public class Projectile_BarfShotgun : MonoBehaviour
     // Set once the blob is killed; Destroy waits for the frame's end.
     bool killed = false;
 
-    public Projectile_BarfShotgun()
-    {
-    }
-
     /// <summary>
     /// CurveDistance keeps its sign for the fake's end tile. Only its size limits how long
     /// Direction is used.

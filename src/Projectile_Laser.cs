@@ -17,10 +17,6 @@ public class Projectile_Laser : MonoBehaviour
     LevelLoader levelLoader;
     tk2dSprite sprite;
 
-    public Projectile_Laser()
-    {
-    }
-
 	public void StartMovement(int Direction, int posx, int posy)
     {
         levelLoader = FindObjectOfType(typeof(LevelLoader)) as LevelLoader;
