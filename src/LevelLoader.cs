@@ -369,14 +369,14 @@ public class LevelLoader : MonoBehaviour {
 		pea.range = 4;
 		pea.cooldown = 0.1f;
 		pea.rooted = 0.1f;
-		pea.ammo = LevelLoader.tSpikeURD;
+		pea.ammo = 30;
 
 		WeaponData bomb = new WeaponData();
-		bomb.damageDirt = LevelLoader.tUnderCoin;
-		bomb.damageWood = LevelLoader.tUnderCoin;
-		bomb.damageStone = LevelLoader.tUnderCoin;
-		bomb.damageEnemies = LevelLoader.tUnderCoin;
-		bomb.range = LevelLoader.tOptionSS;
+		bomb.damageDirt = 98;
+		bomb.damageWood = 98;
+		bomb.damageStone = 98;
+		bomb.damageEnemies = 98;
+		bomb.range = 16;
 		bomb.cooldown = 0.5f;
 		bomb.rooted = 0.5f;
 		bomb.ammo = 1;
@@ -412,11 +412,11 @@ public class LevelLoader : MonoBehaviour {
 		missile.ammo = 1;
 
 		WeaponData gas = new WeaponData();
-		gas.damageDirt = LevelLoader.tUnderCoin;
-		gas.damageWood = LevelLoader.tUnderCoin;
-		gas.damageStone = LevelLoader.tUnderCoin;
-		gas.damageEnemies = LevelLoader.tUnderCoin;
-		gas.range = LevelLoader.tUnderCoin;
+		gas.damageDirt = 98;
+		gas.damageWood = 98;
+		gas.damageStone = 98;
+		gas.damageEnemies = 98;
+		gas.range = 98;
 		gas.cooldown = 0.0f;
 		gas.rooted = 0.0f;
 		gas.ammo = 0;
@@ -710,7 +710,7 @@ public class LevelLoader : MonoBehaviour {
 					}
 						break;
 					case tSwitch:
-					CreateTile (tile, "Switch", 0, 64, tSpikeRL, false, 0.5f);
+					CreateTile (tile, "Switch", 0, 64, 24, false, 0.5f);
 						break;
 
 					case tCoin:
@@ -893,26 +893,26 @@ public class LevelLoader : MonoBehaviour {
 				if (x == 0) {
 					cArr = new int[]{
 						8,
-						tOptionD,
-						tSpikeL
+						14,
+						20
 					};
 				} else if (x == mapWidth-1) {
 					cArr = new int[]{
 						12,
 						18,
-						tSpikeRL
+						24
 					};
 				} else {
 					cArr = new int[]{
 						9,
-						tOption6,
-						tOptionA,
-						tOptionE,
-						tOptionSS,
-						tSpikeAll,
-						tSpikeR,
-						tSpikeRD,
-						tSpikeRDL
+						10,
+						11,
+						15,
+						16,
+						17,
+						21,
+						22,
+						23
 					};
 				}
 
@@ -1222,7 +1222,7 @@ public class LevelLoader : MonoBehaviour {
 		player = Instantiate (player_prefab);
 		player.name = "Player";
 		player.transform.parent = this.transform;
-		player.transform.localPosition = new Vector3 (data.x * 128 + 64, data.y * 128 + tSpikeRL, data.y);
+		player.transform.localPosition = new Vector3 (data.x * 128 + 64, data.y * 128 + 24, data.y);
 
 		Player playerInfo = player.GetComponent<Player> ();
 		playerInfo.x = data.x;
