@@ -2038,8 +2038,8 @@ public class LevelLoader : MonoBehaviour {
 		// This branches on the current sprite name rather than the layer code, so it depends on
 		// the sprite CreateTile chose.
 		if (tileMap[data.x, data.y].objectSprite.GetCurrentSpriteDef().name.IndexOf("Grass") != -1) {
-			int downloadOffsetForSomeReason = UnityEngine.Random.Range (1, 5);
-			tileMap[data.x, data.y].objectSprite.SetSprite(string.Concat (new object[]{"Grass_", downloadOffsetForSomeReason, "_", value}));
+			int grassVariant = UnityEngine.Random.Range (1, 5);
+			tileMap[data.x, data.y].objectSprite.SetSprite(string.Concat (new object[]{"Grass_", grassVariant, "_", value}));
 		} else if (tileMap[data.x, data.y].objectSprite.GetCurrentSpriteDef().name.IndexOf("Steel") != -1) {
 			tileMap[data.x, data.y].objectSprite.SetSprite(string.Concat (new object[]{"Steel_", tileSet, "_", value}));
 		}
