@@ -232,12 +232,12 @@ public class LevelLoader : MonoBehaviour {
 
 		mainController = FindObjectOfType (typeof(MainController)) as MainController;
 
-		int IntCount = int.Parse (mainController.levelName.Split ("_" [0]) [2]);
+		int levelNumber = int.Parse (mainController.levelName.Split ("_" [0]) [2]);
 
 		mainController.lastPlayedLevel = mainController.levelName;
 
-		Debug.Log("LevelLoader Start: " + mainController.worldIndex + "-" + IntCount);
-		string aEvent = mainController.worldIndex + "-" + IntCount.ToString ("D2");
+		Debug.Log("LevelLoader Start: " + mainController.worldIndex + "-" + levelNumber);
+		string aEvent = mainController.worldIndex + "-" + levelNumber.ToString ("D2");
 		Analytics.gua.sendEventHit ("Level", "Started", aEvent);
 
 		LoadCrud();
