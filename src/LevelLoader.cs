@@ -2039,9 +2039,9 @@ public class LevelLoader : MonoBehaviour {
 		// the sprite CreateTile chose.
 		if (tileMap[data.x, data.y].objectSprite.GetCurrentSpriteDef().name.IndexOf("Grass") != -1) {
 			int grassVariant = UnityEngine.Random.Range (1, 5);
-			tileMap[data.x, data.y].objectSprite.SetSprite(string.Concat (new object[]{"Grass_", grassVariant, "_", value}));
+			tileMap[data.x, data.y].objectSprite.SetSprite("Grass_" + grassVariant + "_" + value);
 		} else if (tileMap[data.x, data.y].objectSprite.GetCurrentSpriteDef().name.IndexOf("Steel") != -1) {
-			tileMap[data.x, data.y].objectSprite.SetSprite(string.Concat (new object[]{"Steel_", tileSet, "_", value}));
+			tileMap[data.x, data.y].objectSprite.SetSprite("Steel_" + tileSet + "_" + value);
 		}
 	}
 
