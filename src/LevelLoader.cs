@@ -2192,98 +2192,98 @@ public class LevelLoader : MonoBehaviour {
 		}
 
 		bool U = false;
+		bool R = false;
 		bool D = false;
 		bool L = false;
-		bool R = false;
 
 		// Each spike code maps to its own side flags, and this table sets them as written.
 		if (tileMap[data.x, data.y].backgroundLayer == tSpikeAll) {
 			U = true;
+			R = true;
 			D = true;
 			L = true;
-			R = true;
 		} else if (tileMap[data.x, data.y].backgroundLayer == tSpikeD) {
 			U = false;
-			D = false;
-			L = true;
 			R = false;
+			D = true;
+			L = false;
 		} else if (tileMap[data.x, data.y].backgroundLayer == tSpikeDL) {
 			U = false;
-			D = false;
+			R = false;
+			D = true;
 			L = true;
-			R = true;
 		} else if (tileMap[data.x, data.y].backgroundLayer == tSpikeL) {
 			U = false;
+			R = false;
 			D = false;
-			L = false;
-			R = true;
+			L = true;
 		} else if (tileMap[data.x, data.y].backgroundLayer == tSpikeR) {
 			U = false;
-			D = true;
+			R = true;
+			D = false;
 			L = false;
-			R = false;
 		} else if (tileMap[data.x, data.y].backgroundLayer == tSpikeRD) {
 			U = false;
+			R = true;
 			D = true;
-			L = true;
-			R = false;
+			L = false;
 		} else if (tileMap[data.x, data.y].backgroundLayer == tSpikeRDL) {
 			U = false;
+			R = true;
 			D = true;
 			L = true;
-			R = true;
 		} else if (tileMap[data.x, data.y].backgroundLayer == tSpikeRL) {
 			U = false;
-			D = true;
-			L = false;
 			R = true;
+			D = false;
+			L = true;
 		} else if (tileMap[data.x, data.y].backgroundLayer == tSpikeU) {
 			U = true;
+			R = false;
 			D = false;
 			L = false;
-			R = false;
 		} else if (tileMap[data.x, data.y].backgroundLayer == tSpikeUD) {
 			U = true;
-			D = false;
-			L = true;
 			R = false;
+			D = true;
+			L = false;
 		} else if (tileMap[data.x, data.y].backgroundLayer == tSpikeUDL) {
 			U = true;
-			D = false;
+			R = false;
+			D = true;
 			L = true;
-			R = true;
 		} else if (tileMap[data.x, data.y].backgroundLayer == tSpikeUL) {
 			U = true;
+			R = false;
 			D = false;
-			L = false;
-			R = true;
+			L = true;
 		} else if (tileMap[data.x, data.y].backgroundLayer == tSpikeUR) {
 			U = true;
-			D = true;
+			R = true;
+			D = false;
 			L = false;
-			R = false;
 		} else if (tileMap[data.x, data.y].backgroundLayer == tSpikeURD) {
 			U = true;
-			D = true;
-			L = true;
-			R = false;
-		} else if (tileMap[data.x, data.y].backgroundLayer == tSpikeURL) {
-			U = true;
+			R = true;
 			D = true;
 			L = false;
+		} else if (tileMap[data.x, data.y].backgroundLayer == tSpikeURL) {
+			U = true;
 			R = true;
+			D = false;
+			L = true;
 		}
 
 		if (U == true) {
 			CreateSpikes (tileMap [data.x, data.y].objectSprite.transform, 1);
 		}
-		if (D == true) {
+		if (R == true) {
 			CreateSpikes (tileMap [data.x, data.y].objectSprite.transform, 2);
 		}
-		if (L == true) {
+		if (D == true) {
 			CreateSpikes (tileMap [data.x, data.y].objectSprite.transform, 3);
 		}
-		if (R == true) {
+		if (L == true) {
 			CreateSpikes (tileMap [data.x, data.y].objectSprite.transform, 4);
 		}
 	}
