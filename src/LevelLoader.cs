@@ -2472,13 +2472,12 @@ public class LevelLoader : MonoBehaviour {
 			float widthCenterLimit = mapWidth * 128 - 1536;
 			float heightCenterLimit = mapHeight * 128 - 2048;
 
-			// The anchor's y gives the width and its x gives the height. The names are kept as
-			// used in the limits below.
-			float camWidth = Mathf.Abs(GameCamera.transform.Find("Anchor (LowerLeft)").localPosition.y) * MainController.GameZoom;
-			float camHeight = Mathf.Abs(GameCamera.transform.Find("Anchor (LowerLeft)").localPosition.x) * MainController.GameZoom;
+			// The anchor's x gives the width and its y gives the height.
+			float camHeight = Mathf.Abs(GameCamera.transform.Find("Anchor (LowerLeft)").localPosition.y) * MainController.GameZoom;
+			float camWidth = Mathf.Abs(GameCamera.transform.Find("Anchor (LowerLeft)").localPosition.x) * MainController.GameZoom;
 
-			float cAW = Mathf.Abs (camHeight / MainController.GameZoom - camHeight);
-			float cAH = Mathf.Abs (camWidth / MainController.GameZoom - camWidth);
+			float cAW = Mathf.Abs (camWidth / MainController.GameZoom - camWidth);
+			float cAH = Mathf.Abs (camHeight / MainController.GameZoom - camHeight);
 
 			if (x < -cAW) {
 				x = -cAW;
