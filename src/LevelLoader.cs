@@ -1309,19 +1309,19 @@ public class LevelLoader : MonoBehaviour {
 			case "Pea":
 				levelBlock = "Pea_Icon";
 				// A value layer of 43 makes the pickup respawn.
-				if ( data.valueLayer == 43 ){
+				if ( data.valueLayer == tOptionInfinite ){
 					tile.AddComponent<WeaponRespawn> ();
 				}
 				break;
 			case "Bomb":
 				levelBlock = "Bomb_Icon";
-				if (data.valueLayer == 43) {
+				if (data.valueLayer == tOptionInfinite) {
 					tile.AddComponent<WeaponRespawn> ();
 				}
 				break;
 			case "Laser":
 				levelBlock = "Laser_Icon";
-				if (data.valueLayer == 43){
+				if (data.valueLayer == tOptionInfinite){
 					tile.AddComponent<WeaponRespawn> ();
 				}
 				break;
@@ -1330,7 +1330,7 @@ public class LevelLoader : MonoBehaviour {
 				break;
 			case "Missile":
 				levelBlock = "Missile_Icon";
-				if (data.valueLayer == 43) {
+				if (data.valueLayer == tOptionInfinite) {
 					tile.AddComponent<WeaponRespawn> ();
 				}
 					break;
@@ -1339,7 +1339,7 @@ public class LevelLoader : MonoBehaviour {
 				break;
 			case "Barf":
 				levelBlock = "Barf_Icon";
-				if (data.valueLayer == 43) {
+				if (data.valueLayer == tOptionInfinite) {
 					tile.AddComponent<WeaponRespawn> ();
 				}
 				break;
