@@ -66,7 +66,7 @@ public class Block : MonoBehaviour {
 		int shadowX = 8;
 		int shadowY = -70;
 		// The second and third shadows sit 128 below the first: -70 - 128 = -198.
-		int shadowZ = shadowY - 128;
+		int lowerShadowY = shadowY - 128;
 		
 		shadow = new GameObject("Shadow");
 		shadow.transform.parent = transform;
@@ -78,7 +78,7 @@ public class Block : MonoBehaviour {
 
 		shadow = new GameObject("Shadow");
 		shadow.transform.parent = transform;
-		shadow.transform.localPosition = new Vector3(shadowX, shadowZ, 512);
+		shadow.transform.localPosition = new Vector3(shadowX, lowerShadowY, 512);
 		shadow.AddComponent<tk2dSprite>();
 		sprite = shadow.GetComponent<tk2dSprite>();
 		sprite.SetSprite(levelLoader.GameCollection, "shadows_03");
@@ -86,7 +86,7 @@ public class Block : MonoBehaviour {
 
 		shadow = new GameObject("Shadow");
 		shadow.transform.parent = transform;
-		shadow.transform.localPosition = new Vector3(shadowX, shadowZ, 512);
+		shadow.transform.localPosition = new Vector3(shadowX, lowerShadowY, 512);
 		shadow.AddComponent<tk2dSprite>();
 		sprite = shadow.GetComponent<tk2dSprite>();
 		sprite.SetSprite(levelLoader.GameCollection, "shadows_07");
@@ -137,7 +137,7 @@ public class Block : MonoBehaviour {
 		tk2dSprite sprite;
 		int shadowX = 8;
 		int shadowY = -70;
-		int shadowZ = shadowY - 128;
+		int lowerShadowY = shadowY - 128;
 		
 		shadow = new GameObject("Shadow");
 		shadow.transform.parent = transform;
@@ -149,7 +149,7 @@ public class Block : MonoBehaviour {
 
 		shadow = new GameObject("Shadow");
 		shadow.transform.parent = transform;
-		shadow.transform.localPosition = new Vector3(shadowX, shadowZ, 512);
+		shadow.transform.localPosition = new Vector3(shadowX, lowerShadowY, 512);
 		shadow.AddComponent<tk2dSprite>();
 		sprite = shadow.GetComponent<tk2dSprite>();
 		sprite.SetSprite(levelLoader.GameCollection, "shadows_03");
@@ -157,7 +157,7 @@ public class Block : MonoBehaviour {
 
 		shadow = new GameObject("Shadow");
 		shadow.transform.parent = transform;
-		shadow.transform.localPosition = new Vector3(shadowX, shadowZ, 512);
+		shadow.transform.localPosition = new Vector3(shadowX, lowerShadowY, 512);
 		shadow.AddComponent<tk2dSprite>();
 		sprite = shadow.GetComponent<tk2dSprite>();
 		sprite.SetSprite(levelLoader.GameCollection, "shadows_07");
@@ -201,7 +201,7 @@ public class Block : MonoBehaviour {
 		tk2dSprite sprite;
 		int shadowX = 8;
 		int shadowY = -70;
-		int shadowZ = shadowY - 128;
+		int lowerShadowY = shadowY - 128;
 		
 		shadow = new GameObject("Shadow");
 		shadow.transform.parent = transform;
@@ -213,7 +213,7 @@ public class Block : MonoBehaviour {
 
 		shadow = new GameObject("Shadow");
 		shadow.transform.parent = transform;
-		shadow.transform.localPosition = new Vector3(shadowX, shadowZ, 512);
+		shadow.transform.localPosition = new Vector3(shadowX, lowerShadowY, 512);
 		shadow.AddComponent<tk2dSprite>();
 		sprite = shadow.GetComponent<tk2dSprite>();
 		sprite.SetSprite(levelLoader.GameCollection, "shadows_03");
@@ -221,7 +221,7 @@ public class Block : MonoBehaviour {
 
 		shadow = new GameObject("Shadow");
 		shadow.transform.parent = transform;
-		shadow.transform.localPosition = new Vector3(shadowX, shadowZ, 512);
+		shadow.transform.localPosition = new Vector3(shadowX, lowerShadowY, 512);
 		shadow.AddComponent<tk2dSprite>();
 		sprite = shadow.GetComponent<tk2dSprite>();
 		sprite.SetSprite(levelLoader.GameCollection, "shadows_07");
