@@ -288,91 +288,91 @@ public class Block : MonoBehaviour {
 		bool Down = false;
 		bool Left = false;
 		
-		if (levelLoader.tileMap[x, y].backgroundLayer == 17) { // All
+		if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tSpikeAll) { // All
 			Up = true;
 			Right = true;
 			Down = true;
 			Left = true;
 		}
-		else if (levelLoader.tileMap[x, y].backgroundLayer == 18) {
+		else if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tSpikeD) {
 			Up = false;
 			Right = false;
 			Down = true;
 			Left = false;
 		}
-		else if (levelLoader.tileMap[x, y].backgroundLayer == 19) {
+		else if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tSpikeDL) {
 			Up = false;
 			Right = false;
 			Down = true;
 			Left = true;
 		}
-		else if (levelLoader.tileMap[x, y].backgroundLayer == 20) {
+		else if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tSpikeL) {
 			Up = false;
 			Right = false;
 			Down = false;
 			Left = true;
 		}
-		else if (levelLoader.tileMap[x, y].backgroundLayer == 21) {
+		else if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tSpikeR) {
 			Up = false;
 			Right = true;
 			Down = false;
 			Left = false;
 		}
-		else if (levelLoader.tileMap[x, y].backgroundLayer == 22) {
+		else if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tSpikeRD) {
 			Up = false;
 			Right = true;
 			Down = true;
 			Left = false;
 		}
-		else if (levelLoader.tileMap[x, y].backgroundLayer == 23) { // Down Left Right
+		else if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tSpikeRDL) { // Down Left Right
 			Up = false;
 			Right = true;
 			Down = true;
 			Left = true;
 		}
-		else if (levelLoader.tileMap[x, y].backgroundLayer == 24) {
+		else if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tSpikeRL) {
 			Up = false;
 			Right = true;
 			Down = false;
 			Left = true;
 		}
-		else if (levelLoader.tileMap[x, y].backgroundLayer == 25) {
+		else if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tSpikeU) {
 			Up = true;
 			Right = false;
 			Down = false;
 			Left = false;
 		}
-		else if (levelLoader.tileMap[x, y].backgroundLayer == 26) {
+		else if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tSpikeUD) {
 			Up = true;
 			Right = false;
 			Down = true;
 			Left = false;
 		}
-		else if (levelLoader.tileMap[x, y].backgroundLayer == 27) { // All except right
+		else if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tSpikeUDL) { // All except right
 			Up = true;
 			Right = false;
 			Down = true;
 			Left = true;
 		}
-		else if (levelLoader.tileMap[x, y].backgroundLayer == 28) {
+		else if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tSpikeUL) {
 			Up = true;
 			Right = false;
 			Down = false;
 			Left = true;
 		}
-		else if (levelLoader.tileMap[x, y].backgroundLayer == 29) {
+		else if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tSpikeUR) {
 			Up = true;
 			Right = true;
 			Down = false;
 			Left = false;
 		}
-		else if (levelLoader.tileMap[x, y].backgroundLayer == 30) {
+		else if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tSpikeURD) {
 			Up = true;
 			Right = true;
 			Down = true;
 			Left = false;
 		}
-		else if (levelLoader.tileMap[x, y].backgroundLayer == 31) { // All except Down
+		else if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tSpikeURL) { // All except Down
 			Up = true;
 			Right = true;
 			Down = false;
