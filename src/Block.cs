@@ -654,11 +654,11 @@ public class Block : MonoBehaviour {
 	/// matches the plate's. Lasers are cleared from the tile map so they stop blocking.
 	/// </summary>
 	private bool CheckCurrentTile() {
-		if (levelLoader.tileMap[x, y].objectLayer == 78) { // PressurePlateDown
+		if (levelLoader.tileMap[x, y].objectLayer == LevelLoader.tSwitch) { // PressurePlateDown
 			foreach (TileData tile in levelLoader.tileMap) {
 				// The plate's own cell is skipped.
 				if (tile.x == x && tile.y == y) { continue; }
-				if (tile.objectLayer == 77 || tile.objectLayer == 76) { // Laser
+				if (tile.objectLayer == LevelLoader.tDoorHorizontal || tile.objectLayer == LevelLoader.tDoorVertical) { // Laser
 					if (levelLoader.tileMap[x, y].valueLayer == tile.valueLayer) { // Correct Color!!
 						// The hum source is removed before the laser is hidden so the sound stops
 						// with it.
@@ -882,7 +882,7 @@ public class Block : MonoBehaviour {
 		bool stench = false;
 		// A block on a Stenchman cell (backgroundLayer 500) triggers that creature's death and
 		// keeps the cell's objectLayer. DestroyBlock is also told about it.
-		if (levelLoader.tileMap[x, y].backgroundLayer == 500 && levelLoader.tileMap[x, y].backgroundSprite != null) {
+		if (levelLoader.tileMap[x, y].backgroundLayer == LevelLoader.tStenchman && levelLoader.tileMap[x, y].backgroundSprite != null) {
 			stench = true;
 			levelLoader.tileMap[x, y].backgroundSprite.GetComponent<Stenchman>().PlayDeath();
 		}
