@@ -28,8 +28,6 @@ public class Block : MonoBehaviour {
 	[System.NonSerialized, HideInInspector] public Scoring scoring;
 	[System.NonSerialized, HideInInspector] public LevelLoader levelLoader;
 	
-	static Dictionary<string, int> nx;
-	
 	public void StartPushable(int posx, int posy) {
 		
 		levelLoader = FindObjectOfType(typeof(LevelLoader)) as LevelLoader;

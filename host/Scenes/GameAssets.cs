@@ -74,7 +74,7 @@ namespace Host
         /// <summary>
         /// Tiles, blocks, pick-ups and their parts. Block sprites hang from their tile's top-left corner
         /// and reach 52 below the cell (the art's front face), so a block's collider, which keeps the
-        /// centre fitted to its sprite, covers its cell (Block.cs:119-122).
+        /// centre fitted to its sprite, covers its cell (Block.cs:117-120).
         /// </summary>
         static tk2dSpriteCollectionData GameCollection()
         {

@@ -34,7 +34,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Unity fits a BoxCollider added to an object that has a renderer to the renderer's bounds; the
-        /// game's blocks set only the size and keep the fitted centre (Block.cs:119-122, 269-272). Adding a
+        /// game's blocks set only the size and keep the fitted centre (Block.cs:117-120, 267-270). Adding a
         /// component gives no hook here, so the centre is fitted to the object's sprite the first time it
         /// is needed, unless it was set before.
         /// </summary>
