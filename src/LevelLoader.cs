@@ -838,9 +838,7 @@ public class LevelLoader : MonoBehaviour {
 					case tArrowLeft:
 						CalculateMovement (tile, 4, CheckTileIntValue(tile.valueLayer));
 						break;
-					// 43 equals both tPushable and tOptionInfinite, so this case is written as a
-					// literal.
-					case 43:
+					case tPushable:
 							CalculatePushable (tile);
 						break;
 				}

@@ -73,7 +73,7 @@ namespace Host
             GameObject crudCam = Build.Camera("CrudCamera");
 
             // The level's cell (0,0) sits half a view left of and below the origin: LevelLoader keeps the game
-            // camera's centre between 0 and the level's size less one view (LevelLoader.cs:2471-2491).
+            // camera's centre between 0 and the level's size less one view (LevelLoader.cs:2470-2490).
             LevelLoader loader = Build.Obj("LevelLoader", null, -Screen.width / 2f, -Screen.height / 2f).Add<LevelLoader>();
             loader.GameCollection = assets.Game;
             loader.PhilCollection = assets.Phil;

@@ -58,7 +58,7 @@ namespace Host
             using (Engine.AssetScope())
             {
                 for (int i = 0; i < Particles.Length; i++) Particles[i] = OneShot("Particle" + i);
-                // The stink cloud is replayed whenever it stops (LevelLoader.cs:2555); the enemy trails are
+                // The stink cloud is replayed whenever it stops (LevelLoader.cs:2553); the enemy trails are
                 // paused with the game: neither may destroy itself when it is not playing.
                 Particles[7] = Looping("StinkCloud");
                 Particles[10] = Trail("StinkTrail");
