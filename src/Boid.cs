@@ -428,11 +428,11 @@ public class Boid : MonoBehaviour
 	private bool CheckPotential(int Direction)
 	{
 		//Determine collidable tiles: Either positive y (TileSheet Row, upwards) or doesn't exist
-		int[] ignoreCollide = levelLoader.collidableBoid;
+		int[] collidable = levelLoader.collidableBoid;
 		bool collize = false;
 		if (Direction == 1) {			
 			if (y + 1 < levelLoader.mapHeight) {
-				foreach (int search in ignoreCollide) {
+				foreach (int search in collidable) {
 					if (levelLoader.tileMap[x, y + 1].objectLayer == search || levelLoader.tileMap[x, y + 1].collisionLayer == search) {
 						if (levelLoader.tileMap [x, y + 1].objectSprite != null) {
 							collize = true;
@@ -451,7 +451,7 @@ public class Boid : MonoBehaviour
 
 		} else if (Direction == 2) {
 			if (x + 1 < levelLoader.mapWidth) {
-				foreach (int search in ignoreCollide) {
+				foreach (int search in collidable) {
 					if (levelLoader.tileMap [x + 1, y].objectLayer == search || levelLoader.tileMap [x + 1, y].collisionLayer == search) {
 						if (levelLoader.tileMap [x + 1, y].objectSprite != null) {
 							collize = true;
@@ -468,7 +468,7 @@ public class Boid : MonoBehaviour
 			}
 		} else if (Direction == 3) {
 			if (y - 1 >= 0) {
-				foreach (int search in ignoreCollide) {
+				foreach (int search in collidable) {
 					if (levelLoader.tileMap [x, y - 1].objectLayer == search || levelLoader.tileMap [x, y - 1].collisionLayer == search) {
 						if (levelLoader.tileMap [x, y - 1].objectSprite != null) {
 							collize = true;
@@ -485,7 +485,7 @@ public class Boid : MonoBehaviour
 			}
 		} else if (Direction == 4) {
 			if (x - 1 >= 0) {
-				foreach (int search in ignoreCollide) {
+				foreach (int search in collidable) {
 					if (levelLoader.tileMap [x - 1, y].objectLayer == search || levelLoader.tileMap [x - 1, y].collisionLayer == search) {
 						if (levelLoader.tileMap [x - 1, y].objectSprite != null) {
 							collize = true;
