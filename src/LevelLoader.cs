@@ -868,23 +868,23 @@ public class LevelLoader : MonoBehaviour {
 				}
 			}
 
-			int cWidth = 24;
+			int capRows = 24;
 			GameObject temp = new GameObject ("Batcher");
 			temp.transform.parent = this.transform;
 			temp.transform.localPosition = Vector3.zero;
 			tk2dStaticSpriteBatcher batch = temp.AddComponent<tk2dStaticSpriteBatcher>();
 			// Above the map, 24 rows of steel cap tiles fill the batch exactly, filled left to
 			// right and then down one row.
-			batch.batchedSprites = new tk2dBatchedSprite[cWidth * mapWidth];
+			batch.batchedSprites = new tk2dBatchedSprite[capRows * mapWidth];
 
 			int capNum = 0;
 			// The first cap row is at mapHeight + 23 and drops to mapHeight as x wraps. Each
 			// sprite is drawn one tile higher, at capY * 128 + 128.
-			int capY = mapHeight + cWidth-1;
+			int capY = mapHeight + capRows-1;
 
 			int x = 0;
 			int arrIndex = 0;
-			while(arrIndex < cWidth * mapWidth) {
+			while(arrIndex < capRows * mapWidth) {
 				int[] cArr;
 				// The edge columns use their own sprite sets so the cap's sides match the wall
 				// edges.
