@@ -680,13 +680,13 @@ public class LevelLoader : MonoBehaviour {
 					// layer codes 5, 6 and 7.
 					if (mainController.levelName == "Level_4_25") {
 						switch (tile.valueLayer) {
-						case 5:
+						case tOption1:
 							StoredBossDoors1.Add(tile);
 							break;
-						case 6:
+						case tOption2:
 							StoredBossDoors2.Add(tile);
 							break;
-						case 7:
+						case tOption3:
 							StoredBossDoors3.Add(tile);
 							break;
 						}
@@ -697,13 +697,13 @@ public class LevelLoader : MonoBehaviour {
 
 					if (mainController.levelName == "Level_4_25") {
 						switch (tile.valueLayer) {
-						case 5:
+						case tOption1:
 							StoredBossDoors1.Add(tile);
 							break;
-						case 6:
+						case tOption2:
 							StoredBossDoors2.Add(tile);
 							break;
-						case 7:
+						case tOption3:
 							StoredBossDoors3.Add(tile);
 							break;
 						}
