@@ -853,14 +853,14 @@ public class SaveManager : MonoBehaviour
 					int startFile = www.text.IndexOf(".txt\">");
 					int finalFile = www.text.LastIndexOf(".txt\">");
 					int endFile = 0;			
-					bool first = false;
+					bool pastFirst = false;
 					
 					// This walks every ".txt\">" marker from the first to the last in the listing
-					// page. 'first' stops the very first pass from skipping ahead, so the first
+					// page. 'pastFirst' stops the very first pass from skipping ahead, so the first
 					// file is still read, even when it is the only one.
-					while (startFile < finalFile || (!first && startFile != -1))
+					while (startFile < finalFile || (!pastFirst && startFile != -1))
 					{
-						if (first)
+						if (pastFirst)
 						{
 							startFile = www.text.IndexOf(".txt\">", startFile + 1);
 						}
@@ -877,7 +877,7 @@ public class SaveManager : MonoBehaviour
 						string[] txtName = txt.Split(new char[] {".txt"[0]});
 						string realName = txtName[0].Replace(" ", string.Empty);
 						
-						if (txtName[0] == "masterlevelconfig") { first = true; continue; }
+						if (txtName[0] == "masterlevelconfig") { pastFirst = true; continue; }
 						
 						// The first file found in each world is created with field 5 set to 1, so
 						// each world opens with one playable level.
@@ -893,7 +893,7 @@ public class SaveManager : MonoBehaviour
 						
 						num++;
 						
-						first = true;
+						pastFirst = true;
 						yield return null;
 					}
 				}
