@@ -544,8 +544,7 @@ public class MainController : MonoBehaviour
                 else
                 {
                     // Picks 1, 2 or 3, since the upper bound is excluded for ints.
-                    int temp = UnityEngine.Random.Range(1, 4);
-                    musicPath = "gameplay_" + temp + "_loop";
+                    musicPath = "gameplay_" + UnityEngine.Random.Range(1, 4) + "_loop";
                 }
                 break;
             default:
