@@ -16,7 +16,7 @@ public class Player: UnityEngine.MonoBehaviour
     [UnityEngine.HideInInspector]
     public float moveSpeedBoost;
     private int boostedDirection = -1;
-    private bool didBoostSwipe;
+    private bool canBoostSwipe;
     private Scoring scoring;
     private OverlayManager overlayManager;
     private MainController mainController;
@@ -293,7 +293,7 @@ public class Player: UnityEngine.MonoBehaviour
         //process only current touch
         if (touchNum == 0)
         {
-            didBoostSwipe = true;
+            canBoostSwipe = true;
             couldBeSwipe = true;
             couldBeTap = true;
             doubleTapDuration = 0.0f;
@@ -436,7 +436,7 @@ public class Player: UnityEngine.MonoBehaviour
         {
             controlsPressed.Clear();
         }
-        didBoostSwipe = false;
+        canBoostSwipe = false;
         couldBeSwipe = false;
         couldBeTap = false;
     }
@@ -1070,7 +1070,7 @@ public class Player: UnityEngine.MonoBehaviour
                     potentialMovement = Direction;
                 }
                 else
-                    if (currFacing == Direction && didBoostSwipe)
+                    if (currFacing == Direction && canBoostSwipe)
                     {
                         boostedDirection = Direction;
                     }
@@ -1082,7 +1082,7 @@ public class Player: UnityEngine.MonoBehaviour
             }
         // Only the first straight-ahead swipe of a touch can boost. Later moves in that same drag
         // do not.
-        didBoostSwipe = false;
+        canBoostSwipe = false;
     }
 
     /// <summary>
