@@ -341,7 +341,7 @@ public class LevelLoader : MonoBehaviour {
 	}
 
 	private void CreateWeaponData(){
-		// PUNCH PEA BOMB LASER SBOMB MISSILE GAS
+		// PUNCH PEA LASER BARF MISSILE BOMB GAS
 
 		int damageGrassPunch = 1;
 
@@ -371,45 +371,45 @@ public class LevelLoader : MonoBehaviour {
 		pea.rooted = 0.1f;
 		pea.ammo = 30;
 
-		WeaponData bomb = new WeaponData();
-		bomb.damageDirt = 98;
-		bomb.damageWood = 98;
-		bomb.damageStone = 98;
-		bomb.damageEnemies = 98;
-		bomb.range = 16;
-		bomb.cooldown = 0.5f;
-		bomb.rooted = 0.5f;
-		bomb.ammo = 1;
-
 		WeaponData laser = new WeaponData();
-		laser.damageDirt = 2;
-		laser.damageWood = 1;
-		laser.damageStone = 0;
-		laser.damageEnemies = 2;
-		laser.range = 2;
-		laser.cooldown = 0.1f;
-		laser.rooted = 0.1f;
-		laser.ammo = 5;
+		laser.damageDirt = 98;
+		laser.damageWood = 98;
+		laser.damageStone = 98;
+		laser.damageEnemies = 98;
+		laser.range = 16;
+		laser.cooldown = 0.5f;
+		laser.rooted = 0.5f;
+		laser.ammo = 1;
 
-		WeaponData smartbomb = new WeaponData();
-		smartbomb.damageDirt = 4;
-		smartbomb.damageWood = 4;
-		smartbomb.damageStone = 4;
-		smartbomb.damageEnemies = 4;
-		smartbomb.range = 6;
-		smartbomb.cooldown = 0.1f;
-		smartbomb.rooted = 0.1f;
-		smartbomb.ammo = 1;
+		WeaponData barf = new WeaponData();
+		barf.damageDirt = 2;
+		barf.damageWood = 1;
+		barf.damageStone = 0;
+		barf.damageEnemies = 2;
+		barf.range = 2;
+		barf.cooldown = 0.1f;
+		barf.rooted = 0.1f;
+		barf.ammo = 5;
 
 		WeaponData missile = new WeaponData();
 		missile.damageDirt = 4;
 		missile.damageWood = 4;
 		missile.damageStone = 4;
 		missile.damageEnemies = 4;
-		missile.range = 1;
-		missile.cooldown = 0.0f;
-		missile.rooted = 0.0f;
+		missile.range = 6;
+		missile.cooldown = 0.1f;
+		missile.rooted = 0.1f;
 		missile.ammo = 1;
+
+		WeaponData bomb = new WeaponData();
+		bomb.damageDirt = 4;
+		bomb.damageWood = 4;
+		bomb.damageStone = 4;
+		bomb.damageEnemies = 4;
+		bomb.range = 1;
+		bomb.cooldown = 0.0f;
+		bomb.rooted = 0.0f;
+		bomb.ammo = 1;
 
 		WeaponData gas = new WeaponData();
 		gas.damageDirt = 98;
@@ -422,7 +422,7 @@ public class LevelLoader : MonoBehaviour {
 		gas.ammo = 0;
 
 		weaponData = new WeaponData[]
-		{ punch, pea, bomb, laser, smartbomb, missile, gas };
+		{ punch, pea, laser, barf, missile, bomb, gas };
 	}
 
 	private string RemoveEmpties(string s) {
