@@ -51,7 +51,7 @@ public class WorldUIManager : MonoBehaviour {
 	float rotationIncrementBG = 90f;
 	float rotationIncrement = 135f;
 	float rotationIncrementStink = 165f;
-	int totalWorlds = 4;
+	int totalWorlds = SaveManager.WorldsTotal;
 	/// <summary>
 	/// Page width in local units; title layer moves one width per page, score layer two.
 	/// </summary>
